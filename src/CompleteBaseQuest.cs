@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class CompleteBaseQuest : MonoBehaviour 
+{
+	public void Complete(bool _success )
+	{
+		BaseQuest quest = GameObject.FindObjectOfType<BaseQuest>();
+		if( quest != null )
+		{
+			quest.Completed( _success );
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+using UnityEngine.UI;
+using UnityStandardAssets.Characters.ThirdPerson;
+
+public class FlyShadow : MonoBehaviour {
+    private Image _image;
+
+    [SerializeField]
+    private Sprite _blackShadow;
+
+    [SerializeField]
+    private Sprite _redShadow;
+
+    [SerializeField]
+    private float _effectTime = 1.0f;
+
+    void OnEnable() {
+        _image.enabled = false;
+        _image.sprite = _redShadow;
+    }
+
+    private void Awake() {
+        _image = GetComponent<Image>();
+    }
+
+    void Start() {
+        NPCEventMaster.Instance.OnNPCDamaged += OnNpcDamaged;
+    }
+
+    private void OnNpcDamaged(CharLife charLife, GameObject gameObject, float arg3) {
+        if (charLife.GetComponent<GTAThirdPersonUserControl>()) {
+            StartCoroutine(StartEffectCoroutine());
+        }
+    }
+
+    IEnumerator StartEffectCoroutine() {
+        _image.enabled = true;
+        _image.sprite = _redShadow;
+        yield return new WaitForSeconds(_effectTime);
+        _image.enabled = false;
+    }
+}

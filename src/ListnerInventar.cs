@@ -1,0 +1,65 @@
+using UnityEngine;
+using UnityStandardAssets.Characters.ThirdPerson;
+
+public class ListnerInventar : MonoBehaviour {
+
+	private CharInventory _characterInventory;
+
+	private bool ak;
+
+	private bool pist;
+
+	private bool knife;
+
+	private bool rpg;
+
+	private bool shotg;
+
+	private void Start() {
+
+		FindPlayer ();
+
+		ak = _characterInventory.HasWeapon (Weapon.WeaponID.automatic);
+
+		pist = _characterInventory.HasWeapon (Weapon.WeaponID.pistol);
+
+		knife = _characterInventory.HasWeapon (Weapon.WeaponID.knife);
+
+		rpg = _characterInventory.HasWeapon (Weapon.WeaponID.rocketgun);
+
+		shotg = _characterInventory.HasWeapon (Weapon.WeaponID.shotgun);
+
+		AchievementsManager.AddGold (100);
+	}
+
+	private void Update(){
+
+		if (_characterInventory == null) {
+			FindPlayer ();
+			return;
+		}
+
+
+
+		if (ak != _characterInventory.HasWeapon (Weapon.WeaponID.automatic) ||
+		    pist != _characterInventory.HasWeapon (Weapon.WeaponID.pistol) ||
+		    knife != _characterInventory.HasWeapon (Weapon.WeaponID.knife) ||
+		    rpg != _characterInventory.HasWeapon (Weapon.WeaponID.rocketgun) ||
+		    shotg != _characterInventory.HasWeapon (Weapon.WeaponID.shotgun)) {
+
+			FindObjectOfType<BaseQuest> ().Completed (true);
+
+		}
+
+
+	}
+
+	void FindPlayer()
+	{
+		GameObject player = GameObject.FindGameObjectWithTag ("Player");
+
+		if (player != null) {
+			_characterInventory = player.GetComponent<CharInventory> ();
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class LiveAreaJob : MonoBehaviour {
+
+	public bool startCenterInPlayerPos;
+
+	void Start(){
+		if (startCenterInPlayerPos) {
+			transform.position = Camera.main.transform.position;
+		}
+	}
+
+	void OnTriggerExit(Collider c){
+
+		if (c.transform.root.GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonUserControl> () && c.transform.root.GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonUserControl> ().enabled) {
+			GetComponentInParent<BaseQuest>().Completed(true);
+		}
+
+		if (Camera.main.transform.root.GetComponent<RCC_Camera> () && Camera.main.transform.root.GetComponent<RCC_Camera> ().enabled) {
+			if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar != null) 
+				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID() == c.transform.root.GetInstanceID ())
+					GetComponentInParent<BaseQuest>().Completed(true);
+		}
+
+	}
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class PillsActivator : MonoBehaviour
+{
+    void Start()
+    {
+        GTAQuestSystem.OnQuestCompleted += GTAQuestSystem_OnQuestCompleted;
+    }
+
+    private void GTAQuestSystem_OnQuestCompleted(bool obj)
+    {
+        if (obj)
+        {
+            PlayerPrefs.SetInt("PillsTraiderEnabled", 1);
+            PillsController.Instance.CheckPillsTraider();
+        }
+    }
+
+    void OnDestroy()
+    {
+        GTAQuestSystem.OnQuestCompleted -= GTAQuestSystem_OnQuestCompleted;
+    }
+}
