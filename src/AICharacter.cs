@@ -396,7 +396,7 @@ public class AICharacter : MonoBehaviour {
 				}
 
 				if (RangedWeapon) {
-					Attack (cLife.transform);
+					Attack (cLife.transform.GetComponentInChildren<CarSeatsSystem>().HumanDriver);
 				}
 
 			}

@@ -43,7 +43,7 @@ public class CheckPlayerParameters: MonoBehaviour
 
 	void CharacterParametersOnUpdateStamina ()
 	{
-		_playerCharLife._damageMultiplier = 1 - _playerCharLife._damageMultiplier * ( 0.1f * CharacterParameters.Stamina );
+		_playerCharLife._damageMultiplier = 1 - 0.1f * CharacterParameters.Stamina;
 	}
 
 	/// <summary>

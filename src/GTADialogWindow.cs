@@ -64,6 +64,7 @@ public class GTADialogWindow : MonoBehaviour
     {
         UIManager.Remove(GetComponent<Canvas>());
         AppInfo.Instance.Pause = false;
+        enabled = false;
         Destroy(gameObject);
     }
 }

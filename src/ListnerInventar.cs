@@ -3,7 +3,7 @@ using UnityStandardAssets.Characters.ThirdPerson;
 
 public class ListnerInventar : MonoBehaviour {
 
-	private CharInventory _characterInventory;
+	private Inventory _characterInventory;
 
 	private bool ak;
 
@@ -59,7 +59,7 @@ public class ListnerInventar : MonoBehaviour {
 		GameObject player = GameObject.FindGameObjectWithTag ("Player");
 
 		if (player != null) {
-			_characterInventory = player.GetComponent<CharInventory> ();
+			_characterInventory = player.GetComponent<Inventory> ();
 		}
 	}
 }

@@ -16,8 +16,8 @@ public class MolotovDetect : MonoBehaviour
         {
             _questComplete = true;
             transform.SetParent(null);
-            CharParameters_Kostil.inst.GetComponent<CharInventory>().RemoveWeapon(Weapon.WeaponID.molotov);
-            CharParameters_Kostil.inst.GetComponent<CharInventory>().RemoveBullets(Weapon.WeaponID.molotov, 999999);
+            CharParameters_Kostil.inst.GetComponent<Inventory>().RemoveWeapon(Weapon.WeaponID.molotov);
+            CharParameters_Kostil.inst.GetComponent<Inventory>().RemoveBullets(Weapon.WeaponID.molotov, 999999);
             _baseQuest.Completed(true);
             Destroy(gameObject, 10f);
         }

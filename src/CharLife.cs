@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityStandardAssets.Characters.ThirdPerson;
+
+/// <summary>
+/// Health of a character. Damage taken is scaled by the damage multiplier; every hit is told to the character and to
+/// NPCEventMaster, and at death NPCEventMaster hears of it and the NPC's AICharacter ends.
+/// </summary>
+public class CharLife : MonoBehaviour
+{
+    public float maxHealth = 100f;
+    public float currentHealth;
+    public float _damageMultiplier = 1f;
+
+    public float CurrentHealth
+    {
+        get { return currentHealth; }
+    }
+
+    void Awake()
+    {
+        currentHealth = maxHealth;
+    }
+
+    public void TakeDamage(float damage, GameObject source, int hitType)
+    {
+        if (currentHealth <= 0)
+            return;
+
+        damage *= _damageMultiplier;
+        currentHealth -= damage;
+        GetComponent<GTAThirdPersonCharacter>().OnTakeDamage();
+        NPCEventMaster.Instance.NPCDamaged(this, source, damage);
+
+        if (currentHealth <= 0)
+        {
+            NPCEventMaster.Instance.NPCDied(this);
+            AICharacter ai = GetComponent<AICharacter>();
+            if (ai)
+                Destroy(ai);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The character is flying (GTAThirdPersonCharacter.IsFlying).
+/// </summary>
+public class FlyState : AbstractState
+{
+}

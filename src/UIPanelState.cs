@@ -1,0 +1,5 @@
+public enum UIPanelState
+{
+    none,
+    missionAccept
+}
