@@ -24,7 +24,8 @@ public static class EngineLoop
 
 	public static void Reset()
 	{
-		foreach (var o in s_scene.Concat(Resources.s_cache.Values).ToArray()) Dead(o);
+		foreach (var g in s_scene.ToArray()) Object.Kill(g);
+		foreach (var o in Resources.s_cache.Values) Dead(o);
 		s_scene.Clear();
 		s_destroy.Clear();
 		s_pairs.Clear();
