@@ -39,4 +39,13 @@ public class CharLife : MonoBehaviour
                 Destroy(ai);
         }
     }
+
+    // A car that runs into the character hurts it by the speed of the impact.
+    void OnCollisionEnter(Collision collision)
+    {
+        CarLife car = collision.transform.GetComponentInParent<CarLife>();
+        float speed = collision.relativeVelocity.magnitude;
+        if (car && speed > 0)
+            TakeDamage(speed, car.gameObject, 0);
+    }
 }
