@@ -24,7 +24,8 @@ public static class EngineLoop
 
 	public static void Reset()
 	{
-		foreach (var g in s_scene.ToArray()) Object.Kill(g);
+		// As in Unity, what a message throws while the scene unloads does not stop the unload.
+		foreach (var g in s_scene.ToArray()) try { Object.Kill(g); } catch (Exception) { }
 		foreach (var o in Resources.s_cache.Values) Dead(o);
 		s_scene.Clear();
 		s_destroy.Clear();
