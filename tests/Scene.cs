@@ -121,4 +121,13 @@ static class Scene
 		}
 		throw new MissingFieldException(name);
 	}
+
+	// A pedestrian whose inventory holds a pistol with bullets (it starts with no weapon in hand).
+	public static AICharacter ArmedNpc(Vector3 position)
+	{
+		var inventory = Build("Npc", position, typeof(Animator), typeof(Inventory), typeof(GTAThirdPersonCharacter), typeof(AICharacter)).GetComponent<Inventory>();
+		inventory.AddWeapon(Weapon.WeaponID.pistol);
+		inventory.AddBullets(Weapon.WeaponID.pistol, 24);
+		return inventory.GetComponent<AICharacter>();
+	}
 }
