@@ -1,16 +1,8 @@
 using UnityEngine;
 
+// The map marker of its object, or of the external target when one is set, in its colour.
 public class IndicateObjOnMap : MonoBehaviour
 {
     public Transform externalTarget;
     public Color Color = Color.white;
-
-    // What the marker shows on the map: the external target if set, else its own object.
-    public Transform Target
-    {
-        get
-        {
-            return externalTarget != null ? externalTarget : transform;
-        }
-    }
 }
