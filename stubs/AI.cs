@@ -4,11 +4,7 @@ using System.Linq;
 
 namespace UnityEngine.AI;
 
-public enum ObstacleAvoidanceType
-{
-	NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance
-}
-public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+public enum ObstacleAvoidanceType { LowQualityObstacleAvoidance, HighQualityObstacleAvoidance }
 
 public struct NavMeshHit
 {
@@ -20,7 +16,6 @@ public struct NavMeshHit
 public class NavMeshPath
 {
 	public Vector3[] corners = new Vector3[0];
-	public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
 }
 
 public static class NavMesh
@@ -64,7 +59,6 @@ public static class NavMesh
 	{
 		bool ok = SamplePosition(sourcePosition, out _, 1, areaMask) && SamplePosition(targetPosition, out _, 1, areaMask);
 		path.corners = ok ? new[] { sourcePosition, targetPosition } : new Vector3[0];
-		path.status = ok ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
 		return ok;
 	}
 }
@@ -72,16 +66,13 @@ public static class NavMesh
 public class NavMeshAgent : Behaviour
 {
 	public float speed = 3.5f, stoppingDistance;
-	public bool updatePosition = true, updateRotation = true, isStopped, hasPath;
+	public bool updatePosition = true, updateRotation = true, hasPath;
 	public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 	public Vector3 nextPosition;
 	Vector3 m_destination;
 
 	public bool isOnNavMesh => enabled && NavMesh.s_areas.Any(a => NavMesh.Inside(a, transform.position));
-	public Vector3 destination { get => m_destination; set => SetDestination(value); }
 	public bool SetDestination(Vector3 target) { m_destination = target; hasPath = true; return true; }
-	public void ResetPath() => hasPath = false;
-	public float remainingDistance => hasPath ? Vector3.Distance(transform.position, m_destination) : 0;
 	public Vector3 desiredVelocity =>
-		!hasPath || isStopped || remainingDistance <= stoppingDistance ? Vector3.zero : (m_destination - transform.position).normalized * speed;
+		!hasPath || Vector3.Distance(transform.position, m_destination) <= stoppingDistance ? Vector3.zero : (m_destination - transform.position).normalized * speed;
 }

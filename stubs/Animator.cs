@@ -5,15 +5,9 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
-public enum AvatarIKHint { LeftKnee, RightKnee, LeftElbow, RightElbow }
-public enum HumanBodyBones
-{
-	Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
-	LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
-	LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54
-}
+public enum AnimatorUpdateMode { Normal, AnimatePhysics }
+public enum AvatarIKGoal { LeftFoot, RightFoot, RightHand }
+public enum HumanBodyBones { LeftFoot, RightFoot, Spine, Head, LeftHand, RightHand }
 
 public struct AnimatorStateInfo
 {
@@ -22,21 +16,16 @@ public struct AnimatorStateInfo
 	public bool IsName(string name) => name == m_name || name.EndsWith("." + m_name);
 }
 
-public struct AnimatorClipInfo
-{
-	public float weight;
-}
+public struct AnimatorClipInfo { }
 
 public class Animator : Behaviour
 {
-	[NonSerialized] readonly Dictionary<int, float> m_params = new();
+	readonly Dictionary<int, float> m_params = new();
 	[NonSerialized] string m_state = "Grounded";
-	[NonSerialized] internal readonly Dictionary<string, object> m_ik = new();
 
 	public float speed = 1;
 	public bool applyRootMotion;
 	public AnimatorUpdateMode updateMode;
-	public bool isHuman => true;
 	public int layerCount => 2;
 	public Vector3 deltaPosition => Vector3.zero;
 	public Quaternion deltaRotation => Quaternion.identity;
@@ -51,22 +40,16 @@ public class Animator : Behaviour
 
 	public void SetFloat(string name, float value) => m_params[StringToHash(name)] = value;
 	public void SetFloat(int id, float value) => m_params[id] = value;
-	public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
 	public void SetFloat(int id, float value, float dampTime, float deltaTime) => SetFloat(id, value);
 	public float GetFloat(string name) => GetFloat(StringToHash(name));
 	public float GetFloat(int id) => m_params.TryGetValue(id, out var v) ? v : 0;
 	public void SetBool(string name, bool value) => SetFloat(name, value ? 1 : 0);
 	public void SetBool(int id, bool value) => SetFloat(id, value ? 1 : 0);
 	public bool GetBool(string name) => GetFloat(name) != 0;
-	public bool GetBool(int id) => GetFloat(id) != 0;
-	public void SetInteger(string name, int value) => SetFloat(name, value);
-	public void SetInteger(int id, int value) => SetFloat(id, value);
-	public void SetTrigger(string name) => SetBool(name, true);
 	public void SetTrigger(int id) => SetBool(id, true);
-	public void ResetTrigger(string name) => SetBool(name, false);
 	public void ResetTrigger(int id) => SetBool(id, false);
 
-	public void Play(string stateName, int layer = -1, float normalizedTime = 0) => m_state = stateName;
+	public void Play(string stateName) => m_state = stateName;
 	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_name = layerIndex == 0 ? m_state : "New State" };
 	public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
 
@@ -79,10 +62,6 @@ public class Animator : Behaviour
 		return b;
 	}
 
-	public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_ik["position" + goal] = goalPosition;
-	public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => m_ik["rotation" + goal] = goalRotation;
-	public void SetIKPositionWeight(AvatarIKGoal goal, float value) => m_ik["positionWeight" + goal] = value;
-	public void SetIKRotationWeight(AvatarIKGoal goal, float value) => m_ik["rotationWeight" + goal] = value;
-	public void SetLookAtPosition(Vector3 lookAtPosition) => m_ik["lookAt"] = lookAtPosition;
-	public void SetLookAtWeight(float weight, float bodyWeight = 0, float headWeight = 1, float eyesWeight = 0, float clampWeight = 0.5f) => m_ik["lookAtWeight"] = weight;
+	public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
+	public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
 }

@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine API (UnityEngine): the player loop (EngineLoop, stand-in only), Time, Input, PlayerPrefs, Screen, Debug, Gizmos, Application.
+// Stand-in for the Unity engine API (UnityEngine): the player loop (EngineLoop, stand-in only), Time, Input, PlayerPrefs, Screen, Debug, Gizmos.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -38,7 +37,6 @@ public static class EngineLoop
 		NavMesh.s_areas.Clear();
 		LayerMask.Reset();
 		LeanTween.Clear();
-		Physics.gravity = new(0, -9.81f, 0);
 	}
 
 	static void Dead(Object o)
@@ -51,18 +49,15 @@ public static class EngineLoop
 	public static void SetButton(string name, bool pressed)
 	{
 		Input.s_buttons.TryGetValue(name, out var b);
-		if (b.on != pressed) Input.s_buttons[name] = (pressed, pressed ? Time.frameCount + 1 : b.down, pressed ? b.up : Time.frameCount + 1);
+		if (b.on != pressed) Input.s_buttons[name] = (pressed, pressed ? Time.frameCount + 1 : b.down);
 	}
 	// A walkable rectangle of size.x by size.z around center, at the height of center.
 	public static void AddNavMeshArea(Vector3 center, Vector3 size) => NavMesh.s_areas.Add(new Bounds(center, size));
 
 	static void Frame()
 	{
-		float dt = Time.fixedDeltaTime;
 		Time.frameCount++;
-		Time.unscaledDeltaTime = dt;
-		Time.s_unscaled += dt;
-		Time.s_dt = dt * Time.timeScale;
+		Time.s_dt = Time.fixedDeltaTime * Time.timeScale;
 		Time.s_time += Time.s_dt;
 		Time.s_acc += Time.s_dt;
 		while (Time.s_acc >= Time.fixedDeltaTime - 1e-6) { Time.s_acc -= Time.fixedDeltaTime; FixedStep(); }
@@ -72,9 +67,8 @@ public static class EngineLoop
 		foreach (var b in Behaviours())
 			if (b && b.gameObject.activeInHierarchy) { b.TickRoutines(); b.TickTimers(); }
 		Each("LateUpdate");
-		var due = s_destroy.Where(d => d.due <= Time.s_time + 1e-6).ToArray();
-		s_destroy.RemoveAll(d => d.due <= Time.s_time + 1e-6);
-		foreach (var d in due) Object.Kill(d.obj);
+		foreach (var d in s_destroy.ToArray())
+			if (d.due <= Time.s_time + 1e-6) { s_destroy.Remove(d); Object.Kill(d.obj); }
 	}
 
 	static void FixedStep()
@@ -122,7 +116,7 @@ public static class EngineLoop
 				bool ok = trig ? ra is not null || rb is not null : ra is not null && !ra.isKinematic || rb is not null && !rb.isKinematic;
 				if (ok && ba.Intersects(bb)) now[a.m_id < b.m_id ? (a.m_id, b.m_id) : (b.m_id, a.m_id)] = (a, b, trig);
 			}
-		foreach (var kv in now) Contact(kv.Value, s_pairs.ContainsKey(kv.Key) ? "Stay" : "Enter");
+		foreach (var kv in now) if (!s_pairs.ContainsKey(kv.Key)) Contact(kv.Value, "Enter");
 		foreach (var kv in s_pairs) if (!now.ContainsKey(kv.Key) && kv.Value.a && kv.Value.b) Contact(kv.Value, "Exit");
 		s_pairs = now;
 	}
@@ -143,7 +137,7 @@ public static class EngineLoop
 		if (rb && rb.gameObject != self.gameObject) rb.gameObject.SendMessage(m, arg);
 	}
 
-	// Calls a Unity message by name (any access level); a returned IEnumerator runs as a coroutine.
+	// Calls a Unity message by name (any access level).
 	internal static void Call(MonoBehaviour b, string name, object arg)
 	{
 		var t = b.GetType();
@@ -155,14 +149,13 @@ public static class EngineLoop
 			s_methods[(t, name)] = m;
 		}
 		if (m == null) return;
-		var r = m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null);
-		if (r is IEnumerator e) b.StartCoroutine(e);
+		m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { arg }, null);
 	}
 }
 
 public static class Time
 {
-	internal static double s_time, s_fixed, s_unscaled, s_acc;
+	internal static double s_time, s_fixed, s_acc;
 	internal static float s_dt;
 	internal static bool inFixed;
 	internal static double Now => inFixed ? s_fixed : s_time;
@@ -172,52 +165,35 @@ public static class Time
 	public static float time => (float)Now;
 	public static float fixedTime => (float)s_fixed;
 	public static float deltaTime => inFixed ? fixedDeltaTime : s_dt;
-	public static float unscaledTime => (float)s_unscaled;
-	public static float unscaledDeltaTime { get; internal set; }
 	public static int frameCount { get; internal set; }
 
 	internal static void Reset()
 	{
-		s_time = s_fixed = s_unscaled = s_acc = 0;
-		s_dt = unscaledDeltaTime = 0;
+		s_time = s_fixed = s_acc = 0;
+		s_dt = 0;
 		frameCount = 0;
 		timeScale = 1;
-		fixedDeltaTime = 0.02f;
 	}
 }
 
-public enum KeyCode
-{
-	None = 0, Return = 13, Escape = 27, Space = 32, E = 101, F = 102, Q = 113, R = 114, LeftShift = 304, Mouse0 = 323, Mouse1 = 324
-}
-
-// Axes and buttons are set by the host (EngineLoop.SetAxis / SetButton); a key is the button of its KeyCode name.
+// Axes and buttons are set by the host (EngineLoop.SetAxis / SetButton).
 public static class Input
 {
 	internal static readonly Dictionary<string, float> s_axes = new();
-	internal static readonly Dictionary<string, (bool on, int down, int up)> s_buttons = new();
+	internal static readonly Dictionary<string, (bool on, int down)> s_buttons = new();
 	public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out var v) ? v : 0;
-	public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 	public static bool GetButton(string buttonName) => s_buttons.TryGetValue(buttonName, out var b) && b.on;
 	public static bool GetButtonDown(string buttonName) => s_buttons.TryGetValue(buttonName, out var b) && b.down == Time.frameCount;
-	public static bool GetButtonUp(string buttonName) => s_buttons.TryGetValue(buttonName, out var b) && b.up == Time.frameCount;
-	public static bool GetKey(KeyCode key) => GetButton(key.ToString());
-	public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
 }
 
 public static class PlayerPrefs
 {
 	static readonly Dictionary<string, object> s_p = new();
 	public static int GetInt(string key, int defaultValue = 0) => s_p.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-	public static float GetFloat(string key, float defaultValue = 0) => s_p.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-	public static string GetString(string key, string defaultValue = "") => s_p.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+	public static float GetFloat(string key) => s_p.TryGetValue(key, out var v) && v is float f ? f : 0;
 	public static void SetInt(string key, int value) => s_p[key] = value;
 	public static void SetFloat(string key, float value) => s_p[key] = value;
-	public static void SetString(string key, string value) => s_p[key] = value;
-	public static bool HasKey(string key) => s_p.ContainsKey(key);
-	public static void DeleteKey(string key) => s_p.Remove(key);
 	public static void DeleteAll() => s_p.Clear();
-	public static void Save() { }
 }
 
 public static class Screen
@@ -226,18 +202,10 @@ public static class Screen
 	public static int height => 1080;
 }
 
-public static class Application
-{
-	public static bool isPlaying => true;
-}
-
 public static class Debug
 {
 	public static void Log(object message) => Console.WriteLine(message);
-	public static void LogWarning(object message) => Console.WriteLine(message);
-	public static void LogError(object message) => Console.Error.WriteLine(message);
-	public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
-	public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+	public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 }
 
 public static class Gizmos

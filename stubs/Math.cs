@@ -8,18 +8,14 @@ public struct Vector2
 {
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
-	public static Vector2 zero => new(0, 0);
-	public float sqrMagnitude => x * x + y * y;
 	public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
 	public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
 }
 
 public struct Vector3
 {
 	public float x, y, z;
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-	public Vector3(float x, float y) : this(x, y, 0) { }
 	public float this[int i]
 	{
 		get => i == 0 ? x : i == 1 ? y : z;
@@ -57,7 +53,6 @@ public struct Vector3
 	public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - n * (Dot(v, n) / Dot(n, n));
 	public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) => inDirection - 2 * Dot(inNormal, inDirection) * inNormal;
 	public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
-	public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
 	public static Vector3 Min(Vector3 a, Vector3 b) => new(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
 	public static Vector3 Max(Vector3 a, Vector3 b) => new(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
 
@@ -69,9 +64,6 @@ public struct Vector3
 	public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
 	public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-	public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
-	public override int GetHashCode() => HashCode.Combine(x, y, z);
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
 }
 
 public struct Quaternion
@@ -91,11 +83,6 @@ public struct Quaternion
 		var t = 2 * Vector3.Cross(u, v);
 		return v + q.w * t + Vector3.Cross(u, t);
 	}
-	public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-	public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-	public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
-	public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
 
 	public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 	public static Quaternion Inverse(Quaternion q) => new(-q.x, -q.y, -q.z, q.w);
@@ -112,7 +99,6 @@ public struct Quaternion
 		return new Quaternion(0, MathF.Sin(y * r), 0, MathF.Cos(y * r)) * new Quaternion(MathF.Sin(x * r), 0, 0, MathF.Cos(x * r))
 			* new Quaternion(0, 0, MathF.Sin(z * r), MathF.Cos(z * r));
 	}
-	public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 	public Vector3 eulerAngles
 	{
 		get
@@ -127,7 +113,6 @@ public struct Quaternion
 			else ey = MathF.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
 			return new(Mathf.Repeat(ex * Mathf.Rad2Deg, 360), Mathf.Repeat(ey * Mathf.Rad2Deg, 360), Mathf.Repeat(ez * Mathf.Rad2Deg, 360));
 		}
-		set => this = Euler(value);
 	}
 	public static Quaternion AngleAxis(float angle, Vector3 axis)
 	{
@@ -150,31 +135,6 @@ public struct Quaternion
 		s = MathF.Sqrt(1 + m22 - m00 - m11) * 2;
 		return new((m02 + m20) / s, (m12 + m21) / s, s / 4, (m10 - m01) / s);
 	}
-	public static float Angle(Quaternion a, Quaternion b)
-	{
-		float d = MathF.Min(MathF.Abs(Dot(a, b)), 1);
-		return d > 1 - 1e-6f ? 0 : MathF.Acos(d) * 2 * Mathf.Rad2Deg;
-	}
-	public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-	{
-		t = Mathf.Clamp01(t);
-		float s = Dot(a, b) < 0 ? -t : t;
-		return Norm(new(a.x * (1 - t) + b.x * s, a.y * (1 - t) + b.y * s, a.z * (1 - t) + b.z * s, a.w * (1 - t) + b.w * s));
-	}
-	public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-	{
-		t = Mathf.Clamp01(t);
-		float d = Dot(a, b);
-		if (d < 0) { b = new(-b.x, -b.y, -b.z, -b.w); d = -d; }
-		if (d > 0.9995f) return Lerp(a, b, t);
-		float th = MathF.Acos(d), s = MathF.Sin(th), wa = MathF.Sin((1 - t) * th) / s, wb = MathF.Sin(t * th) / s;
-		return new(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-	}
-	public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-	{
-		float a = Angle(from, to);
-		return a == 0 ? to : Slerp(from, to, maxDegreesDelta / a);
-	}
 }
 
 public record struct Color(float r, float g, float b, float a)
@@ -183,8 +143,6 @@ public record struct Color(float r, float g, float b, float a)
 	public static Color red => new(1, 0, 0);
 	public static Color green => new(0, 1, 0);
 	public static Color white => new(1, 1, 1);
-	public static Color black => new(0, 0, 0);
-	public static Color blue => new(0, 0, 1);
 	public static Color yellow => new(1, 0.92156863f, 0.015686275f);
 	public static Color magenta => new(1, 0, 1);
 	public static Color clear => new(0, 0, 0, 0);
@@ -194,10 +152,8 @@ public struct Bounds
 {
 	public Vector3 center, extents;
 	public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-	public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
 	public Vector3 min => center - extents;
 	public Vector3 max => center + extents;
-	public bool Contains(Vector3 p) => ClosestPoint(p) == p;
 	public bool Intersects(Bounds b) =>
 		min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
 	public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
@@ -227,46 +183,31 @@ public struct Ray
 {
 	public Vector3 origin, direction;
 	public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-	public Vector3 GetPoint(float distance) => origin + direction * distance;
 }
 
 public static class Mathf
 {
-	public const float PI = MathF.PI, Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
-	public const float Infinity = float.PositiveInfinity;
+	public const float Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
 	public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 	public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 	public static float Clamp01(float v) => Clamp(v, 0, 1);
 	public static float Abs(float v) => MathF.Abs(v);
-	public static int Abs(int v) => Math.Abs(v);
-	public static float Min(float a, float b) => MathF.Min(a, b);
 	public static int Min(int a, int b) => Math.Min(a, b);
 	public static float Max(float a, float b) => MathF.Max(a, b);
 	public static int Max(int a, int b) => Math.Max(a, b);
 	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0, length);
-	public static float MoveTowards(float current, float target, float maxDelta) => MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
-	public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1e-37f);
 	public static float Sign(float f) => f >= 0 ? 1 : -1;
-	public static float Sqrt(float f) => MathF.Sqrt(f);
-	public static float Sin(float f) => MathF.Sin(f);
-	public static float Cos(float f) => MathF.Cos(f);
-	public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 }
 
 public static class Random
 {
 	static System.Random s_r = new System.Random();
-	public static void InitState(int seed) => s_r = new System.Random(seed);
 	public static float value => (float)s_r.NextDouble();
 	public static float Range(float min, float max) => min + (max - min) * value;
 	public static int Range(int min, int max) => max <= min ? min : s_r.Next(min, max);
 	public static Vector3 insideUnitSphere
 	{
 		get { Vector3 v; do v = new(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; }
-	}
-	public static Vector2 insideUnitCircle
-	{
-		get { Vector2 v; do v = new(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; }
 	}
 }

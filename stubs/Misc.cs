@@ -4,11 +4,11 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+public enum PrimitiveType { Cube }
 
 public class Camera : Behaviour
 {
-	public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+	public float fieldOfView = 60;
 	public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
 	// Pinhole projection along the camera's forward onto a Screen.width x Screen.height screen; z is the depth.
@@ -20,34 +20,23 @@ public class Camera : Behaviour
 	}
 }
 
-public class AudioClip : Object
-{
-	public float length;
-}
+public class AudioClip : Object { }
 
 public class AudioSource : Behaviour
 {
 	public AudioClip clip;
 	public float volume = 1, pitch = 1, spatialBlend, minDistance = 1, maxDistance = 500;
-	public bool loop;
 	public bool isPlaying { get; private set; }
 	public void Play() => isPlaying = true;
-	public void Stop() => isPlaying = false;
-	public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
 }
 
 public class ParticleSystem : Component
 {
-	[SerializeField] float m_Duration = 1;
-	public bool isPlaying { get; private set; }
-	public MainModule main => new MainModule { ps = this };
-	public void Play(bool withChildren = true) => isPlaying = true;
-	public void Stop(bool withChildren = true) => isPlaying = false;
+	public MainModule main => new();
 
 	public struct MainModule
 	{
-		internal ParticleSystem ps;
-		public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
+		public float duration => 1;
 	}
 }
 

@@ -16,7 +16,6 @@ public class Object
 
 	public virtual string name { get; set; } = "";
 	public int GetInstanceID() => m_id;
-	public override string ToString() => name + " (" + GetType().Name + ")";
 
 	static bool Alive(Object o) => o is not null && !o.m_dead;
 	public static implicit operator bool(Object o) => Alive(o);
@@ -26,49 +25,33 @@ public class Object
 	public override int GetHashCode() => m_id;
 
 	public static void Destroy(Object obj, float t = 0) { if (obj) EngineLoop.s_destroy.Add((obj, Time.Now + t)); }
-	public static void DontDestroyOnLoad(Object target) { }
 
 	internal static void Kill(Object o)
 	{
 		if (!o) return;
 		if (o is GameObject g) g.Kill();
-		else if (o is Component c) { if (c is not Transform) c.Kill(); }
-		else o.m_dead = true;
+		else if (o is not Transform) ((Component)o).Kill();
 	}
 
 	public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-	public static T[] FindObjectsOfType<T>() where T : Object =>
-		EngineLoop.s_scene.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g)).OfType<T>().ToArray();
+	public static T[] FindObjectsOfType<T>() where T : Object => EngineLoop.Active<T>();
 
-	public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
-	public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, null, null, parent);
-	public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation, null);
-	public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, position, rotation, parent);
+	public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
+	public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation);
 
-	// Clones a GameObject tree (or a ScriptableObject): component fields are copied as Unity serializes them
+	// Clones a GameObject tree: component fields are copied as Unity serializes them
 	// (values, Object references re-pointed into the clone, arrays/lists/[Serializable] classes copied);
 	// other references (dictionaries, delegates, plain classes) and [NonSerialized] fields keep the fresh instance's values.
-	static Object Clone(Object o, Vector3? pos, Quaternion? rot, Transform parent)
+	static Object Clone(Object o, Vector3? pos, Quaternion? rot)
 	{
 		var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-		var src = o as GameObject ?? (o as Component)?.gameObject;
-		if (src is null)
-		{
-			var c = (Object)Activator.CreateInstance(o.GetType(), true);
-			CopyFields(o, c, map);
-			return c;
-		}
+		var src = o as GameObject ?? ((Component)o).gameObject;
 		var g = CloneTree(src, map);
 		foreach (var kv in map.ToArray())
 			if (kv.Key is Component sc && sc is not Transform) CopyFields(sc, kv.Value, map);
 		g.name = src.name + "(Clone)";
-		var t = g.transform;
-		if (parent is not null) t.SetParent(parent, false);
-		if (pos is not null || parent is null)
-		{
-			t.position = pos ?? src.transform.position;
-			t.rotation = rot ?? src.transform.rotation;
-		}
+		g.transform.position = pos ?? src.transform.position;
+		g.transform.rotation = rot ?? src.transform.rotation;
 		g.EnterScene();
 		g.Refresh();
 		return (Object)map[o];
@@ -103,11 +86,10 @@ public class Object
 			case null: case string: return true;
 			case Delegate: return false;
 			case Object o: if (map.TryGetValue(o, out var m)) r = m; return true;
-			case Array a when a.Rank == 1:
+			case Array a:
 				var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++) { Copy(a.GetValue(i), map, out var e); n.SetValue(e, i); }
 				r = n; return true;
-			case Array a: r = a.Clone(); return true;
 			case IList l when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
 				var nl = (IList)Activator.CreateInstance(v.GetType());
 				foreach (var x in l) { Copy(x, map, out var e); nl.Add(e); }
@@ -140,7 +122,6 @@ public sealed class GameObject : Object
 	}
 
 	public Transform transform => (Transform)comps[0];
-	public GameObject gameObject => this;
 	public bool activeSelf => m_active;
 	public bool activeInHierarchy => m_active && (transform.m_parent is null || transform.m_parent.gameObject.activeInHierarchy);
 	public void SetActive(bool value) { if (m_active != value) { m_active = value; Refresh(); } }
@@ -173,8 +154,7 @@ public sealed class GameObject : Object
 	internal Component Add(Type t, bool require)
 	{
 		foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-			foreach (var rt in r.types)
-				if ((require || typeof(Transform).IsAssignableFrom(rt)) && !rt.IsAbstract && GetComponent(rt) is null) Add(rt, require);
+			if ((require || typeof(Transform).IsAssignableFrom(r.type)) && GetComponent(r.type) is null) Add(r.type, require);
 		if (typeof(Transform).IsAssignableFrom(t))
 		{
 			var o = transform;
@@ -230,14 +210,11 @@ public sealed class GameObject : Object
 	static IEnumerable<GameObject> Active => EngineLoop.s_scene.Where(g => g.activeInHierarchy);
 	public static GameObject Find(string name) => Active.FirstOrDefault(g => g.name == name);
 	public static GameObject FindGameObjectWithTag(string tag) => Active.FirstOrDefault(g => g.tag == tag);
-	public static GameObject[] FindGameObjectsWithTag(string tag) => Active.Where(g => g.tag == tag).ToArray();
 
 	public static GameObject CreatePrimitive(PrimitiveType type)
 	{
 		var g = new GameObject(type.ToString());
-		g.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider)
-			: type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? typeof(CapsuleCollider)
-			: type == PrimitiveType.Cube ? typeof(BoxCollider) : typeof(MeshCollider));
+		g.AddComponent<BoxCollider>();
 		return g;
 	}
 }
@@ -248,21 +225,19 @@ public class Component : Object
 	public GameObject gameObject => m_go;
 	public Transform transform => m_go.transform;
 	public override string name { get => m_go.name; set => m_go.name = value; }
-	public string tag { get => m_go.tag; set => m_go.tag = value; }
+	public string tag => m_go.tag;
 	public bool CompareTag(string t) => m_go.tag == t;
 	public T GetComponent<T>() => m_go.GetComponent<T>();
-	public Component GetComponent(Type t) => m_go.GetComponent(t);
-	public T[] GetComponents<T>() => m_go.GetComponents<T>();
 	public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
 	public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
-	public void SendMessage(string methodName, object value = null) => m_go.SendMessage(methodName, value);
+	public void SendMessage(string methodName) => m_go.SendMessage(methodName);
 	internal virtual void Kill() { m_go.comps.Remove(this); m_dead = true; }
 }
 
 public class Behaviour : Component
 {
-	[SerializeField] bool m_Enabled = true;
+	bool m_Enabled = true;
 	public bool enabled
 	{
 		get => m_Enabled;
@@ -299,13 +274,11 @@ public class MonoBehaviour : Behaviour
 
 	public Coroutine StartCoroutine(IEnumerator routine)
 	{
-		var c = new Coroutine { e = routine, owner = this };
+		var c = new Coroutine { e = routine };
 		routines.Add(c);
 		c.Advance();
 		return c;
 	}
-	public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; routines.Remove(routine); } }
-	public void StopCoroutine(IEnumerator routine) => StopCoroutine(routines.FirstOrDefault(c => c.e == routine));
 	public void StopAllCoroutines() { foreach (var c in routines) c.done = true; routines.Clear(); }
 
 	internal void TickRoutines()
@@ -317,10 +290,7 @@ public class MonoBehaviour : Behaviour
 
 	public void Invoke(string methodName, float time) => timers.Add((methodName, Time.Now + time, 0));
 	public void InvokeRepeating(string methodName, float time, float repeatRate) => timers.Add((methodName, Time.Now + time, repeatRate));
-	public void CancelInvoke() => timers.Clear();
 	public void CancelInvoke(string methodName) => timers.RemoveAll(t => t.name == methodName);
-	public bool IsInvoking() => timers.Count > 0;
-	public bool IsInvoking(string methodName) => timers.Any(t => t.name == methodName);
 
 	internal void TickTimers()
 	{
@@ -336,47 +306,31 @@ public class MonoBehaviour : Behaviour
 
 public class ScriptableObject : Object
 {
-	public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-	public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
+	public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
 }
 
-public class YieldInstruction { }
-public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
-public sealed class WaitForFixedUpdate : YieldInstruction { }
+public sealed class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
 
-// A running coroutine: resumes on the frame after a yield (null, WaitForFixedUpdate),
-// after WaitForSeconds of scaled time, or as soon as a yielded Coroutine / IEnumerator has finished.
-public sealed class Coroutine : YieldInstruction
+// A running coroutine: resumes on the frame after a yield (null), or after WaitForSeconds of scaled time.
+public sealed class Coroutine
 {
 	internal IEnumerator e;
-	internal MonoBehaviour owner;
 	internal bool done;
 	int frame;
 	double until;
-	Coroutine wait, parent;
 
-	internal bool Ready => frame < Time.frameCount && Time.Now >= until - 1e-6 && (wait == null || wait.done);
+	internal bool Ready => frame < Time.frameCount && Time.Now >= until - 1e-6;
 
 	internal void Advance()
 	{
 		frame = Time.frameCount;
-		if (!e.MoveNext()) { done = true; if (parent is { done: false }) parent.Advance(); return; }
-		var y = e.Current;
-		until = y is WaitForSeconds w ? Time.Now + w.seconds : 0;
-		wait = y as Coroutine ?? (y is IEnumerator ie ? owner.StartCoroutine(ie) : null);
-		if (wait != null) wait.parent = this;
+		if (!e.MoveNext()) { done = true; return; }
+		until = e.Current is WaitForSeconds w ? Time.Now + w.seconds : 0;
 	}
 }
 
 public sealed class SerializeField : Attribute { }
 public sealed class HideInInspector : Attribute { }
 public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
 public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-[AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-public sealed class RequireComponent : Attribute { internal Type[] types; public RequireComponent(params Type[] types) => this.types = types; }
-public sealed class ExecuteInEditMode : Attribute { }
-public sealed class DisallowMultipleComponent : Attribute { }
+public sealed class RequireComponent : Attribute { internal Type type; public RequireComponent(Type type) => this.type = type; }

@@ -4,31 +4,23 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+public enum ForceMode { Force, Impulse }
+public enum CollisionDetectionMode { Discrete, ContinuousDynamic }
 [System.Flags]
-public enum RigidbodyConstraints
-{
-	None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-	FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-}
+public enum RigidbodyConstraints { None = 0, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
 
 // Moves by its velocity each fixed step (EngineLoop) unless kinematic; no gravity, no contact response.
 public class Rigidbody : Component
 {
-	public Vector3 velocity, angularVelocity;
+	public Vector3 velocity;
 	public float mass = 1, drag, angularDrag = 0.05f;
 	public bool isKinematic, useGravity = true;
 	public RigidbodyConstraints constraints;
 	public CollisionDetectionMode collisionDetectionMode;
-	public Vector3 position { get => transform.position; set => transform.position = value; }
-	public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+	public Vector3 position => transform.position;
 	public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
-		velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime : mode == ForceMode.Impulse ? force / mass
-			: mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime;
+		velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime : force / mass;
 	public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
-	public void MovePosition(Vector3 position) => this.position = position;
-	public void MoveRotation(Quaternion rot) => rotation = rot;
 }
 
 public class Collider : Component
@@ -59,14 +51,6 @@ public class BoxCollider : Collider
 	internal override Vector3 Size => size;
 }
 
-public class SphereCollider : Collider
-{
-	public Vector3 center;
-	public float radius = 0.5f;
-	internal override Vector3 Center => center;
-	internal override Vector3 Size => Vector3.one * (2 * radius);
-}
-
 public class CapsuleCollider : Collider
 {
 	public Vector3 center;
@@ -76,10 +60,7 @@ public class CapsuleCollider : Collider
 	internal override Vector3 Size { get { var s = Vector3.one * (2 * radius); s[direction] = Mathf.Max(height, 2 * radius); return s; } }
 }
 
-public class MeshCollider : Collider
-{
-	public bool convex;
-}
+public class MeshCollider : Collider { }
 
 public class Collision
 {
@@ -87,7 +68,6 @@ public class Collision
 	public Rigidbody rigidbody;
 	public Vector3 relativeVelocity;
 	public Transform transform => rigidbody ? rigidbody.transform : collider.transform;
-	public GameObject gameObject => transform.gameObject;
 	internal Collision(Collider other, Collider self)
 	{
 		collider = other;
@@ -111,7 +91,6 @@ public struct LayerMask
 	static readonly Dictionary<string, int> s_builtin = new() { ["Default"] = 0, ["TransparentFX"] = 1, ["Ignore Raycast"] = 2, ["Water"] = 4, ["UI"] = 5 };
 	static Dictionary<string, int> s_names = new(s_builtin);
 	public int value;
-	public static implicit operator int(LayerMask mask) => mask.value;
 	public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 	// Built-in names, and a user layer from 8 up for each further name.
 	public static int NameToLayer(string layerName)
@@ -119,7 +98,6 @@ public struct LayerMask
 		if (!s_names.TryGetValue(layerName, out var l)) s_names[layerName] = l = Mathf.Max(7, s_names.Values.Max()) + 1;
 		return l;
 	}
-	public static string LayerToName(int layer) => s_names.FirstOrDefault(kv => kv.Value == layer).Key ?? "";
 	public static int GetMask(params string[] layerNames) => layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
 	internal static void Reset() => s_names = new(s_builtin);
 }
@@ -127,29 +105,24 @@ public struct LayerMask
 // Queries test the colliders' boxes (enabled colliders on active objects); rays starting inside a box miss it.
 public static class Physics
 {
-	public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+	public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer;
 	public static Vector3 gravity = new(0, -9.81f, 0);
 
-	public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+	public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers) =>
 		Cast(origin, direction, maxDistance, layerMask, 0).Count > 0;
-	public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-		First(Cast(origin, direction, maxDistance, layerMask, 0), out hitInfo);
-	public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-		Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-	public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-		Cast(origin, direction, maxDistance, layerMask, 0).ToArray();
-	public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-		Cast(ray.origin, ray.direction, maxDistance, layerMask, radius).Count > 0;
-	public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-		First(Cast(ray.origin, ray.direction, maxDistance, layerMask, radius), out hitInfo);
-	public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) =>
-		Colliders(layerMask).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
-
-	static bool First(List<RaycastHit> hits, out RaycastHit hit)
+	public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
 	{
-		hit = hits.Count > 0 ? hits[0] : default;
-		return hits.Count > 0;
+		hitInfo = Cast(origin, direction, maxDistance, layerMask, 0).FirstOrDefault();
+		return hitInfo.collider is not null;
 	}
+	public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers) =>
+		Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+	public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers) =>
+		Cast(origin, direction, maxDistance, layerMask, 0).ToArray();
+	public static bool SphereCast(Ray ray, float radius, float maxDistance, int layerMask) =>
+		Cast(ray.origin, ray.direction, maxDistance, layerMask, radius).Count > 0;
+	public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
+		Colliders(layerMask).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
 
 	static IEnumerable<Collider> Colliders(int mask) =>
 		EngineLoop.Active<Collider>().Where(c => c.enabled && (mask & 1 << c.gameObject.layer) != 0);

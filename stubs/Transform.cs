@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum Space { World, Self }
-
 public class Transform : Component
 {
 	internal Vector3 lp, ls = Vector3.one;
@@ -16,7 +14,6 @@ public class Transform : Component
 	public Vector3 localPosition { get => lp; set => lp = value; }
 	public Quaternion localRotation { get => lr; set => lr = Quaternion.Norm(value); }
 	public Vector3 localScale { get => ls; set => ls = value; }
-	public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 	public Vector3 position
 	{
 		get => m_parent is null ? lp : m_parent.TransformPoint(lp);
@@ -27,13 +24,13 @@ public class Transform : Component
 		get => m_parent is null ? lr : m_parent.rotation * lr;
 		set => lr = Quaternion.Norm(m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * Quaternion.Norm(value));
 	}
-	public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+	public Vector3 eulerAngles => rotation.eulerAngles;
 	public Vector3 lossyScale => m_parent is null ? ls : Vector3.Scale(m_parent.lossyScale, ls);
 	public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 	public Vector3 right => rotation * Vector3.right;
 	public Vector3 up => rotation * Vector3.up;
 
-	public Transform parent { get => m_parent; set => SetParent(value); }
+	public Transform parent => m_parent;
 	public Transform root => m_parent is null ? this : m_parent.root;
 	public int childCount => kids.Count;
 	public Transform GetChild(int index) => kids[index];
@@ -74,34 +71,23 @@ public class Transform : Component
 	public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 	static Vector3 Div(Vector3 a, Vector3 b) => new(a.x / b.x, a.y / b.y, a.z / b.z);
 
-	public void LookAt(Transform target) => LookAt(target.position);
-	public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-	public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+	public void LookAt(Vector3 worldPosition)
 	{
 		var d = worldPosition - position;
-		if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+		if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
 	}
-	public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new(x, y, z), relativeTo);
-	public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-	{
-		var q = Quaternion.Euler(eulers);
-		if (relativeTo == Space.Self) localRotation = lr * q; else rotation = q * rotation;
-	}
+	public void Rotate(float x, float y, float z) => localRotation = lr * Quaternion.Euler(x, y, z);
 	public void RotateAround(Vector3 point, Vector3 axis, float angle)
 	{
 		var q = Quaternion.AngleAxis(angle, axis);
 		position = point + q * (position - point);
 		rotation = q * rotation;
 	}
-	public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-		position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 
-	internal virtual void CopyLocal(Transform s) { lp = s.lp; lr = s.lr; ls = s.ls; }
+	internal void CopyLocal(Transform s) { lp = s.lp; lr = s.lr; ls = s.ls; }
 }
 
 public class RectTransform : Transform
 {
-	public Vector2 sizeDelta;
 	public Vector2 anchoredPosition { get => lp; set => lp = new(value.x, value.y, lp.z); }
-	internal override void CopyLocal(Transform s) { base.CopyLocal(s); if (s is RectTransform r) sizeDelta = r.sizeDelta; }
 }

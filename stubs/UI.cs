@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 		UnityAction m_calls;
 		public void AddListener(UnityAction call) => m_calls += call;
 		public void RemoveListener(UnityAction call) => m_calls -= call;
-		public void RemoveAllListeners() => m_calls = null;
 		public void Invoke() => m_calls?.Invoke();
 	}
 
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
 		UnityAction<T0> m_calls;
 		public void AddListener(UnityAction<T0> call) => m_calls += call;
 		public void RemoveListener(UnityAction<T0> call) => m_calls -= call;
-		public void RemoveAllListeners() => m_calls = null;
 		public void Invoke(T0 arg0) => m_calls?.Invoke(arg0);
 	}
 }
@@ -31,10 +29,7 @@ namespace UnityEngine.Events
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public class Graphic : Behaviour
-	{
-		public Color color = Color.white;
-	}
+	public class Graphic : Behaviour { }
 
 	public class Text : Graphic
 	{
@@ -50,13 +45,6 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Button : Behaviour
 	{
-		public class ButtonClickedEvent : UnityEvent { }
-		public ButtonClickedEvent onClick = new();
-	}
-
-	[RequireComponent(typeof(RectTransform))]
-	public class Slider : Behaviour
-	{
-		public float value;
+		public UnityEvent onClick = new();
 	}
 }
