@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -38,7 +39,7 @@ static class Program
 		player.SetActive(true);
 		var character = player.GetComponent<GTAThirdPersonCharacter>();
 
-		var quest = Inactive("Quest", new Vector3(0, 0, 15), typeof(BaseQuest), typeof(KillEnemiesJob));
+		var quest = Inactive("Quest", new Vector3(0, 0, 40), typeof(BaseQuest), typeof(KillEnemiesJob));
 		quest.GetComponent<KillEnemiesJob>()._OnSpawnAllEnemies = new UnityEvent();
 		Child(quest, "SpawnPoint").AddComponent<SpawnPointNPCAsset>().transform.localPosition = new Vector3(-2, 0, 0);
 		Child(quest, "SpawnPoint").AddComponent<SpawnPointNPCAsset>().transform.localPosition = new Vector3(2, 0, 0);
@@ -62,37 +63,69 @@ static class Program
 		EngineLoop.SetAxis("Vertical", 1);
 		EngineLoop.SetAxis("Horizontal", 0.5f);
 		EngineLoop.Step(1);
-		EngineLoop.SetAxis("Vertical", 0);
-		EngineLoop.SetAxis("Horizontal", 0);
 		Console.WriteLine($"Player at {player.transform.position}, facing {player.transform.eulerAngles.y:0} deg, Forward {player.GetComponent<Animator>().GetFloat("Forward"):0.00}");
 
-		// Root motion is zero on the stand-in, so the host walks the player into the quest area by position.
-		player.transform.position = new Vector3(0, 0, 5);
-		EngineLoop.Step(2.5f);
-		var enemies = quest.GetComponent<KillEnemiesJob>().Enems.ToArray();
+		// The player walks to the quest on his input until its enemies come for him.
+		var job = quest.GetComponent<KillEnemiesJob>();
+		while (job.Enems.Count == 0 || job.Enems[0].GetComponent<AICharacter>().AttackTarget != player.transform)
+		{
+			Steer(player.transform, quest.transform.position);
+			Frame();
+		}
+		var enemies = job.Enems.ToArray();
+		Console.WriteLine($"Player at {player.transform.position}, at the quest");
 		foreach (var enemy in enemies)
 			Console.WriteLine($"{enemy.name}: {enemy.GetComponent<AICharacter>().CurrentState}");
 
+		// He steers to each enemy in turn and hits it when it is within reach; the enemies walk to him and hit back.
 		foreach (var enemy in enemies)
 		{
 			var life = enemy.GetComponent<CharLife>();
 			while (life.currentHealth > 0)
 			{
-				// Stand one metre before the enemy, facing it; the animator's hit event lands the blow.
-				var toEnemy = enemy.position - player.transform.position;
-				toEnemy.y = 0;
-				player.transform.position = enemy.position - toEnemy.normalized;
-				player.transform.rotation = Quaternion.LookRotation(toEnemy);
-				character.MeleeAttack(1, enemy);
-				EngineLoop.Step(0.3f);
-				player.SendMessage("MakeUdar");
-				EngineLoop.Step(0.2f);
+				if (Vector3.Distance(enemy.position, player.transform.position) > 1.5f)
+					Steer(player.transform, enemy.position);
+				else
+				{
+					Steer(player.transform, player.transform.position);
+					character.MeleeAttack(1, enemy);
+				}
+				Frame();
 			}
 			Console.WriteLine($"{enemy.name} is down; combo: {comboText.text}");
 		}
 		EngineLoop.Step(2);
 		Console.WriteLine($"Authority: {PlayerPrefs.GetFloat("AuthorityCurrent")} (slider {slider.fillAmount:0.00})");
 	}
+
+	// The player's axes toward a point (the camera looks along +z); none when he is there.
+	static void Steer(Transform player, Vector3 point)
+	{
+		var to = point - player.position;
+		to = to.magnitude > 0.5f ? to.normalized : Vector3.zero;
+		EngineLoop.SetAxis("Horizontal", to.x);
+		EngineLoop.SetAxis("Vertical", to.z);
+	}
+
+	// One frame, with the animator's hit event: MakeUdar 0.3 s into every melee attack that plays.
+	static void Frame()
+	{
+		EngineLoop.Step(0.02f);
+		foreach (var fighter in UnityEngine.Object.FindObjectsOfType<GTAThirdPersonCharacter>())
+		{
+			var animator = fighter.M_Animator;
+			bool attacking = fighter.melleAttackInProgress && (animator.GetBool("Attack") || animator.GetCurrentAnimatorStateInfo(0).IsName("jumpAttack"));
+			if (!attacking)
+				s_attackStarted.Remove(fighter);
+			else if (!s_attackStarted.TryAdd(fighter, Time.time) && Time.time - s_attackStarted[fighter] >= 0.3f)
+			{
+				s_attackStarted.Remove(fighter);
+				fighter.SendMessage("MakeUdar");
+			}
+		}
+	}
+
+	static readonly Dictionary<GTAThirdPersonCharacter, float> s_attackStarted = new();
 
 	static GameObject Inactive(string name, Vector3 position, params Type[] components)
 	{

@@ -1,4 +1,7 @@
-// Stand-in for the Unity engine API (UnityEngine.Animator): parameters by name or hash, a current state name, bones made on demand; no clips, no root motion.
+// Stand-in for the Unity engine API (UnityEngine.Animator): parameters by name or hash, a current state name, bones made on demand; no clips.
+// Two plain rules stand in for the missing controller's clips and transitions: root motion (deltaPosition) is the
+// character's forward x the "Forward" parameter x RunSpeed x speed x the frame's time, deltaRotation is identity;
+// a state that Play starts goes back to "Grounded" after ClipLength seconds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,13 +24,15 @@ public struct AnimatorClipInfo { }
 public class Animator : Behaviour
 {
 	readonly Dictionary<int, float> m_params = new();
+	const float RunSpeed = 5, ClipLength = 1;
 	[NonSerialized] string m_state = "Grounded";
+	[NonSerialized] float m_played;
 
 	public float speed = 1;
 	public bool applyRootMotion;
 	public AnimatorUpdateMode updateMode;
 	public int layerCount => 2;
-	public Vector3 deltaPosition => Vector3.zero;
+	public Vector3 deltaPosition => transform.forward * (GetFloat("Forward") * RunSpeed * speed * Time.deltaTime);
 	public Quaternion deltaRotation => Quaternion.identity;
 
 	// FNV-1a: a stable hash of the name.
@@ -49,8 +54,9 @@ public class Animator : Behaviour
 	public void SetTrigger(int id) => SetBool(id, true);
 	public void ResetTrigger(int id) => SetBool(id, false);
 
-	public void Play(string stateName) => m_state = stateName;
-	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_name = layerIndex == 0 ? m_state : "New State" };
+	public void Play(string stateName) { m_state = stateName; m_played = Time.time; }
+	string State => Time.time - m_played < ClipLength ? m_state : "Grounded";
+	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_name = layerIndex == 0 ? State : "New State" };
 	public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
 
 	// A descendant named after the bone, or a new child of that name.

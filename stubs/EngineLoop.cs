@@ -117,9 +117,12 @@ public static class EngineLoop
 				if (ok && ba.Intersects(bb)) now[a.m_id < b.m_id ? (a.m_id, b.m_id) : (b.m_id, a.m_id)] = (a, b, trig);
 			}
 		foreach (var kv in now) if (!s_pairs.ContainsKey(kv.Key)) Contact(kv.Value, "Enter");
-		foreach (var kv in s_pairs) if (!now.ContainsKey(kv.Key) && kv.Value.a && kv.Value.b) Contact(kv.Value, "Exit");
+		// As in Unity, a collider that is disabled, deactivated or destroyed sends no exit.
+		foreach (var kv in s_pairs) if (!now.ContainsKey(kv.Key) && Live(kv.Value.a) && Live(kv.Value.b)) Contact(kv.Value, "Exit");
 		s_pairs = now;
 	}
+
+	static bool Live(Collider c) => c && c.enabled && c.gameObject.activeInHierarchy;
 
 	static void Contact((Collider a, Collider b, bool trigger) p, string kind)
 	{

@@ -38,9 +38,9 @@ public class AITests : IDisposable
 		Assert.InRange(Vector3.Distance(point, npc.transform.position), 0.01f, 10);
 		Assert.Equal(npc.walkSpeed, npc.CurrentSpeed);
 		Assert.NotEqual(0, npc.GetComponent<Animator>().GetFloat("Forward"));
-		npc.transform.position = point;
-		EngineLoop.Step(0.02f);
-		Assert.NotEqual(point, npc.FollowPoint);
+		while (npc.FollowPoint == point && Time.time < 10)
+			EngineLoop.Step(0.02f);
+		Assert.InRange(Vector3.Distance(point, npc.transform.position), 0, 1);
 		Assert.Equal(Vector3.zero, tired.FollowPoint);
 	}
 
@@ -58,9 +58,9 @@ public class AITests : IDisposable
 		npc.Follow(target);
 		EngineLoop.Step(0.02f);
 		Assert.Equal((target.position, npc.walkSpeed), (npc.FollowPoint, npc.CurrentSpeed));
-		target.position = npc.transform.position + Vector3.forward;
-		EngineLoop.Step(0.02f);
-		Assert.Equal(Vector3.zero, npc.FollowPoint);
+		while (npc.FollowPoint != Vector3.zero && Time.time < 10)
+			EngineLoop.Step(0.02f);
+		Assert.InRange(Vector3.Distance(target.position, npc.transform.position), 1, 1.5f);
 		npc.FollowRun(new Vector3(0, 0, 20));
 		EngineLoop.Step(0.02f);
 		Assert.Equal((FollowRun, new Vector3(0, 0, 20), npc.runSpeed), (npc.CurrentState, npc.FollowPoint, npc.CurrentSpeed));
@@ -81,8 +81,6 @@ public class AITests : IDisposable
 		var states = new List<TacticFightStateAIBehaviour.TacticFightAIState>();
 		for (int i = 0; i < 300 && !npc.TPC.melleAttackInProgress; i++)
 		{
-			if (npc.FollowPoint != Vector3.zero)
-				npc.transform.position = npc.FollowPoint;
 			EngineLoop.Step(0.02f);
 			if (states.Count == 0 || states[^1] != tactic.State)
 				states.Add(tactic.State);
@@ -135,8 +133,7 @@ public class AITests : IDisposable
 		Scene.Set(npc.gameObject.AddComponent<AIFakeAttackHelper>(), "_attackTarget", target);
 		EngineLoop.Step(0.02f);
 		Assert.Equal((FakeAttack, target, target.position), (npc.CurrentState, npc.AttackTarget, npc.FollowPoint));
-		npc.transform.position = new Vector3(2, 0, 3);
-		EngineLoop.Step(npc.PreperingMeleeAttackTime + 0.1f);
+		EngineLoop.Step(npc.PreperingMeleeAttackTime + 4);
 		Assert.True(npc.TPC.melleAttackInProgress);
 	}
 
@@ -153,12 +150,11 @@ public class AITests : IDisposable
 		EngineLoop.Step(1);
 		Assert.Equal((Escape, player.transform, npc.runSpeed), (npc.CurrentState, npc.AttackTarget, npc.CurrentSpeed));
 		Assert.NotEqual(Vector3.zero, npc.FollowPoint);
-		player.transform.position = npc.transform.position + Vector3.back * (npc.escapeDistance - 1);
-		EngineLoop.Step(0.1f);
-		Assert.Equal(Escape, npc.CurrentState);
-		player.transform.position += Vector3.back * 2;
-		EngineLoop.Step(0.02f);
+		npc.escapeDistance = 5; // it runs from random way point to way point
+		while (npc.CurrentState == Escape && Time.time < 60)
+			EngineLoop.Step(0.02f);
 		Assert.Equal(Neutral, npc.CurrentState);
+		Assert.InRange(Vector3.Distance(player.transform.position, npc.transform.position), npc.escapeDistance, npc.escapeDistance + 1);
 	}
 
 	// A witness (out of an Enemy's sight) sees the player hit a pedestrian.

@@ -20,10 +20,15 @@ public class CharacterTests
 		EngineLoop.Step(0.1f);
 		Assert.Equal(1, animator.GetFloat("Forward"), 3);
 		Assert.True(animator.GetBool("OnGround"));
+		Assert.InRange(player.transform.position.z, 0.3f, 0.5f);
 		EngineLoop.SetAxis("Vertical", 0);
 		EngineLoop.SetAxis("Horizontal", 1);
 		EngineLoop.Step(1);
 		Assert.True(Vector3.Angle(Vector3.right, player.transform.forward) < 5);
+		var far = new GameObject("Far").transform;
+		far.position = new Vector3(20, 0, 0);
+		player.MeleeAttack(1, far); // a jump attack at range: its state ends before the jump
+		EngineLoop.Step(1.1f);
 		EngineLoop.SetButton("Jump", true);
 		EngineLoop.Step(0.1f);
 		Assert.Equal(5, player.M_Rigidbody.velocity.y, 3);

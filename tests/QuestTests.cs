@@ -75,7 +75,7 @@ public class QuestTests
 				"_npcType", NpcTypes.NpcType.footPassangers).transform.SetParent(kill.transform);
 		EngineLoop.Step(1.1f);
 		Assert.Equal(1, spawned);
-		Assert.Equal(new[] { -3f, 3f }, kill.Enems.Select(e => e.position.x));
+		Assert.Equal(new[] { -3f, 3f }, kill.Enems.Select(e => (float)Math.Round(e.position.x)));
 		Assert.All(kill.Enems, e => Assert.Equal(Color.red, e.GetComponent<IndicateObjOnMap>().Color));
 		EngineLoop.Step(1);
 		Assert.All(kill.Enems, e => Assert.Equal(player.transform, e.GetComponent<AICharacter>().AttackTarget));
@@ -97,13 +97,19 @@ public class QuestTests
 		var area = Job(Vector3.zero, typeof(BoxCollider), typeof(LiveAreaJob)).GetComponent<BoxCollider>();
 		area.isTrigger = true;
 		area.size = new Vector3(20, 10, 20);
-		var leaver = inCar ? Scene.Car(Vector3.zero) : Scene.Player(Vector3.zero).transform;
+		var player = Scene.Player(Vector3.zero);
+		var car = Scene.Car(new Vector3(3, 0, 0));
 		if (inCar)
-			Object.FindObjectOfType<RCC_Camera>().playerCar = leaver;
+			player.SitInCar(car, true);
 		EngineLoop.Step(0.1f);
 		Assert.True(QuestLives);
-		leaver.position = new Vector3(30, 0, 0);
-		EngineLoop.Step(0.1f);
+		if (inCar)
+			car.GetComponent<Rigidbody>().velocity = Vector3.forward * 10;
+		else
+			EngineLoop.SetAxis("Vertical", 1);
+		EngineLoop.Step(1);
+		Assert.True(QuestLives);
+		EngineLoop.Step(2);
 		Assert.False(QuestLives);
 	}
 
