@@ -36,7 +36,10 @@ public class CharLife : MonoBehaviour
             NPCEventMaster.Instance.NPCDied(this);
             AICharacter ai = GetComponent<AICharacter>();
             if (ai)
+            {
+                ai.Stop();
                 Destroy(ai);
+            }
         }
     }
 

@@ -21,11 +21,6 @@ public class FightningController : MonoBehaviour
         get { return _enemies; }
     }
 
-    public int ComboIndex
-    {
-        get { return _comboIndex; }
-    }
-
     void Awake()
     {
         Instance = this;

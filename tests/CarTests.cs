@@ -145,18 +145,17 @@ public class CarTests
 	[Fact]
 	public void J31_StopTheCarJob_spawns_a_driven_car_and_completes_when_it_stops_near_the_camera()
 	{
-		Scene.New();
+		Scene.New(10); // a road
 		var job = Scene.Build("Quest", Vector3.zero, typeof(BaseQuest), typeof(StopTheCarJob)).GetComponent<StopTheCarJob>();
 		job.car = Scene.Car(new Vector3(0, 0, -90));
 		var spawn = new GameObject("Spawn").transform;
-		spawn.position = new Vector3(20, 0, 0);
+		spawn.position = new Vector3(2, 0, 0);
 		Scene.Set(job, "_spawnPoint", spawn);
-		EngineLoop.Step(0.1f);
+		Assert.Null(QuestResult(0.5f)); // it drives off, near the camera
 		var car = (Transform)Scene.Get(job, "curJob");
 		var driver = car.GetComponentInChildren<CarSeatsSystem>().HumanDriver;
 		Assert.StartsWith("Pedestrian", driver.name);
 		Assert.Equal(AICharacterState.DrivingCar, driver.GetComponent<AICharacter>().CurrentState);
-		Assert.Null(QuestResult(0.5f));
 		car.GetComponent<RCC_AICarController>().enabled = false;
 		car.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		var camera = Camera.main.transform.root;

@@ -48,7 +48,6 @@ public class CharacterTests
 		player.SendMessage("MakeUdar");
 		Assert.Equal(90, npc.CurrentHealth, 3);
 		Assert.Same(npc, damaged);
-		Assert.Equal(1, FightningController.Instance.ComboIndex);
 		Assert.NotNull(GameObject.Find("HitAudio"));
 		player.MeleeAttack(1, null, true); // gives back the hit's stamina, spends 17 %
 		Assert.Equal(1 - 0.17f, ControllerEnegryPlayer.CurrentEnergy, 3);
@@ -58,19 +57,25 @@ public class CharacterTests
 	public void J03_damage_marks_the_character_and_death_ends_the_NPC_AI()
 	{
 		var player = Level();
-		var npc = Scene.Npc(Vector3.forward);
+		var npc = Scene.ArmedNpc(new Vector3(0, 0, -5));
 		var life = npc.GetComponent<CharLife>();
 		CharLife died = null;
 		NPCEventMaster.Instance.OnNPCDied += dead => died = dead;
 		EngineLoop.Step(0.1f);
+		npc.Attack(player.transform);
 		life.TakeDamage(40, player.gameObject, 0);
 		Assert.True(npc.TPC.IsResivingDamage());
 		EngineLoop.Step(1.1f);
 		Assert.False(npc.TPC.IsResivingDamage());
+		var pistol = npc.TPC.currentWeapon;
+		for (var ammo = pistol.WeaponAmmo; pistol.WeaponAmmo == ammo && Time.time < 10;)
+			EngineLoop.Step(0.02f); // a shot
 		life.TakeDamage(70, player.gameObject, 0);
 		Assert.Same(life, died);
-		EngineLoop.Step(0.02f);
+		var left = pistol.WeaponAmmo;
+		EngineLoop.Step(3);
 		Assert.True(npc == null);
+		Assert.Equal(left, pistol.WeaponAmmo); // a dead gunman fires no more
 	}
 
 	[Fact]
@@ -81,7 +86,10 @@ public class CharacterTests
 		var inventory = player.GetComponent<Inventory>();
 		inventory.AddWeapon(Weapon.WeaponID.pistol);
 		inventory.AddBullets(Weapon.WeaponID.pistol, 2);
+		inventory.AddWeapon(Weapon.WeaponID.knife);
 		EngineLoop.Step(0.1f);
+		player.NextWeapon();
+		Assert.Equal(Weapon.WeaponID.knife, player.currentWeapon.weaponID);
 		player.NextWeapon();
 		inventory.AddBullets(Weapon.WeaponID.pistol, 5);
 		player.AimTargetPos = npc.transform.position + Vector3.up;

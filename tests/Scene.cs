@@ -9,8 +9,9 @@ using UnityStandardAssets.Characters.ThirdPerson;
 static class Scene
 {
 	// A new level: event hubs, quest system, UI manager, app info, hit effects, the ground (Default layer) with a
-	// navmesh area, and the main camera with RCC_Camera and PickingUpObjectCamera on its root.
-	public static void New()
+	// navmesh area (a road of the given width along z), and the main camera with RCC_Camera and PickingUpObjectCamera
+	// on its root.
+	public static void New(float navMeshWidth = 200)
 	{
 		EngineLoop.Reset();
 		var fx = Build("Systems", Vector3.zero, typeof(NPCEventMaster), typeof(TrafficEventMaster), typeof(GTAQuestSystem),
@@ -21,7 +22,7 @@ static class Scene
 		var ground = GameObject.CreatePrimitive(PrimitiveType.Cube);
 		ground.transform.position = new Vector3(0, -0.5f, 0);
 		ground.transform.localScale = new Vector3(200, 1, 200);
-		EngineLoop.AddNavMeshArea(Vector3.zero, new Vector3(200, 0, 200));
+		EngineLoop.AddNavMeshArea(Vector3.zero, new Vector3(navMeshWidth, 0, 200));
 		var camera = Build("Camera", new Vector3(0, 5, -10), typeof(RCC_Camera), typeof(PickingUpObjectCamera));
 		var main = new GameObject("Main Camera");
 		main.tag = "MainCamera";

@@ -35,6 +35,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 			_carAI.nextWaypointPassRadius = 3;
 			_carAI.enabled = true;
 			_carTarget = new GameObject("DrivingByRoadsTarget").transform;
+			_carTarget.position = _car.position;
 			_carAI.SetTarget(_carTarget);
 			TrafficEventMaster.Instance.OnGetOutTheCar += OnGetOutTheCar;
 		}
@@ -45,13 +46,15 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 			{
 				StaticDrivingByRoadsPathBuilder.CalculatePathByRoads(_car, StaticDrivingByRoadsPathBuilder.GetRandomTargetPosition(_car.position, Vector3.zero), out _path);
 				_pointIndex = 0;
-				return;
 			}
 
-			_carTarget.position = _path[_pointIndex];
-			if (Vector3.Distance(_car.position, _path[_pointIndex]) < _pointPassRadius)
+			while (_pointIndex < _path.Length && Vector3.Distance(_car.position, _path[_pointIndex]) < _pointPassRadius)
 			{
 				_pointIndex++;
+			}
+			if (_pointIndex < _path.Length)
+			{
+				_carTarget.position = _path[_pointIndex];
 			}
 		}
 
