@@ -113,9 +113,7 @@ static class Program
 		EngineLoop.Step(0.02f);
 		foreach (var fighter in UnityEngine.Object.FindObjectsOfType<GTAThirdPersonCharacter>())
 		{
-			var animator = fighter.M_Animator;
-			bool attacking = fighter.melleAttackInProgress && (animator.GetBool("Attack") || animator.GetCurrentAnimatorStateInfo(0).IsName("jumpAttack"));
-			if (!attacking)
+			if (!fighter.M_Animator.GetBool("Attack"))
 				s_attackStarted.Remove(fighter);
 			else if (!s_attackStarted.TryAdd(fighter, Time.time) && Time.time - s_attackStarted[fighter] >= 0.3f)
 			{
