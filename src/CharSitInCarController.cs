@@ -45,6 +45,7 @@ public class CharSitInCarController : MonoBehaviour
     {
         if (_curState == CharState.idle)
         {
+            _character.Move(Vector3.zero, false, false); // its own walk stops while it goes to the door
             Vector3 door = _currentCar.DriverDoor.transform.position;
             transform.position = Vector3.MoveTowards(transform.position, door, _walkSpeed * Time.fixedDeltaTime);
             if (transform.position == door)

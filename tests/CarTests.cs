@@ -80,13 +80,14 @@ public class CarTests
 	}
 
 	[Fact]
-	public void J20_seated_NPC_drives_by_roads_and_goes_neutral_out_of_the_car()
+	public void J20_NPC_walks_into_a_car_drives_by_roads_and_goes_neutral_out_of_it()
 	{
 		Scene.New();
 		var car = Scene.Car(Vector3.zero);
-		var npc = Scene.Npc(new Vector3(0, 0, -50));
-		Assert.Null(npc.TPC.SitInCar(car, true));
-		EngineLoop.Step(0.1f);
+		var npc = Scene.Npc(new Vector3(-4, 0, 0));
+		EngineLoop.Step(1); // it walks about
+		npc.TPC.SitInCar(car);
+		EngineLoop.Step(5);
 		Assert.Equal(npc.transform, car.GetComponentInChildren<CarSeatsSystem>().HumanDriver);
 		Assert.Equal(AICharacterState.DrivingCar, npc.CurrentState);
 		EngineLoop.Step(1);
