@@ -194,7 +194,7 @@ public class AITests : IDisposable
 	{
 		Scene.New();
 		var player = Scene.Player(new Vector3(-10, 0, 0));
-		var car = Scene.Car(new Vector3(2, 0, -5));
+		var car = Scene.Car(new Vector3(2, 0, -2));
 		var armed = Scene.ArmedNpc(new Vector3(1.6f, 0, 2));
 		var unarmed = Scene.Npc(new Vector3(2.4f, 0, 2));
 		armed.TPC.startingWeapon = Weapon.WeaponID.pistol;
