@@ -67,6 +67,7 @@ public class ComboUI : MonoBehaviour {
         if (!_showComboPanel && _comboCount > 1)
         {
             _showComboPanel = true;
+            LeanTween.cancel(gameObject);
             LeanTween.moveX(GetComponent<RectTransform>(), -120, 0.3f);
         }
         _resetComboTimer = 0;

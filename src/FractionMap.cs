@@ -21,6 +21,11 @@ public class FractionMap : ScriptableObject
 				instance = ScriptableObject.CreateInstance<FractionMap>();
 			}
 
+			if ( instance.fractionRelations != null )
+			{
+				return instance;
+			}
+
 			int facrtionsCount = System.Enum.GetNames( typeof( CharacterFraction ) ).Length;
 			instance.fractionRelations = new CharacterRelation[ facrtionsCount, facrtionsCount ];
 

@@ -32,7 +32,7 @@ public class KillEnemiesJob : MonoBehaviour {
 		get{
 			if (_enems != null) {
 				int countAlive = 0;
-				foreach (var enem in _enems)
+				foreach (var enem in _enems.ToArray())
 				{
 					if (enem != null && enem.GetComponent<CharLife> ()) {
 						var char_life = enem.GetComponent<CharLife> ();
@@ -114,12 +114,12 @@ public class KillEnemiesJob : MonoBehaviour {
 
 		for (int i = 0; i < _enems.Count; i++) {
 			if (_enems[i] == null) {
-				_enems.RemoveAt (i);
+				_enems.RemoveAt (i--);
 				continue;
 			}
 
 			if (_enems[i].GetComponent<AICharacter> () == null) {
-				_enems.RemoveAt (i);
+				_enems.RemoveAt (i--);
 
 				if (_loopSpawn) {
 					SpawnBots (true);
@@ -132,7 +132,7 @@ public class KillEnemiesJob : MonoBehaviour {
 			return;
 		}
 
-		if (_enems.Count <= 0) {
+		if (!_waitMainCharacters && _enems.Count <= 0) {
 			_bq.Completed (true);
 		}
 

@@ -19,6 +19,10 @@ public class ListnerInventar : MonoBehaviour {
 
 		FindPlayer ();
 
+		if (_characterInventory == null) {
+			return;
+		}
+
 		ak = _characterInventory.HasWeapon (Weapon.WeaponID.automatic);
 
 		pist = _characterInventory.HasWeapon (Weapon.WeaponID.pistol);
@@ -35,7 +39,7 @@ public class ListnerInventar : MonoBehaviour {
 	private void Update(){
 
 		if (_characterInventory == null) {
-			FindPlayer ();
+			Start ();
 			return;
 		}
 

@@ -39,6 +39,7 @@ public class PillStatistic : MonoBehaviour
         CharParameters_Kostil.inst.Max_speed -= _changeFactor / 10f;
         CharParameters_Kostil.inst.Max_stamina -= _changeFactor / 10f;
         CharParameters_Kostil.inst.Max_strangth -= _changeFactor / 10f;
+        _changeFactor = 0f;
 
         if ((CharParameters_Kostil.inst.GetComponent<GTAThirdPersonCharacter>() != null) && (flyingHero))
         {

@@ -18,7 +18,7 @@ public class SitInCar : MonoBehaviour {
 					
 			GetComponent<IndicateObjOnMap>().externalTarget = nextPoint;
 
-		} else {
+		} else if (GetComponent<IndicateObjOnMap>()) {
 			GetComponent<IndicateObjOnMap>().externalTarget = transform;
 		}
 

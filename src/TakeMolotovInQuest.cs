@@ -7,6 +7,6 @@ public class TakeMolotovInQuest : MonoBehaviour
 	void Start () 
     {
         CharParameters_Kostil.inst.GetComponent<Inventory>().AddWeapon(Weapon.WeaponID.molotov);
-        CharParameters_Kostil.inst.GetComponent<Inventory>().AddBullets(Weapon.WeaponID.molotov, 10);
+        CharParameters_Kostil.inst.GetComponent<Inventory>().AddBullets(Weapon.WeaponID.molotov, _molotovForQuest);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the LeanTween asset-store package: moveX, scale and setDelay, tweened linearly by the engine loop's frames.
+// Stand-in for the LeanTween asset-store package: moveX, scale, setDelay and cancel, tweened linearly by the engine loop's frames.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,6 +37,8 @@ public static class LeanTween
 
 	public static LTDescr moveX(RectTransform rectTrans, float to, float time) => Add(new LTDescr { target = rectTrans, moveX = true, to = new(to, 0, 0), time = time });
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time) => Add(new LTDescr { target = gameObject.transform, to = to, time = time });
+
+	public static void cancel(GameObject gameObject) => s_tweens.RemoveAll(d => d.target && d.target.gameObject == gameObject);
 
 	static LTDescr Add(LTDescr d)
 	{

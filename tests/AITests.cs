@@ -10,7 +10,8 @@ public class AITests : IDisposable
 {
 	public void Dispose()
 	{
-		FractionMap.Instance.serializedFractionRelations.Clear(); // a new map for the next test
+		Array.Clear(FractionMap.Instance.fractionRelations); // a new map for the next test
+		FractionMap.Instance.Save();
 	}
 
 	static object Behaviour(AICharacter npc)
@@ -119,6 +120,7 @@ public class AITests : IDisposable
 			npc.Attack(player.transform);
 		EngineLoop.Step(0.5f);
 		Assert.Equal(new[] { true, true, false }, Array.ConvertAll(npcs, n => n.PreperingMeleeAttackNow));
+		Assert.True(Vector3.Dot(npcs[1].transform.forward, Vector3.left) > 0.9f); // turned to the player at its side
 		EngineLoop.Step(2);
 		Assert.Equal(new[] { true, true, false }, Array.ConvertAll(npcs, n => n.TPC.melleAttackInProgress));
 	}
@@ -213,8 +215,10 @@ public class AITests : IDisposable
 		Relation(Enemy, Player, 1, -1);
 		Assert.Equal(new CharacterRelation { fear = 1, respect = -1 }, FractionMap.Instance.GetRelation(Enemy, Player));
 		Assert.Equal(default, FractionMap.Instance.GetRelation(Player, Enemy));
-		FractionMap.Instance.serializedFractionRelations.RemoveAt(0); // a list that does not fit: a new map
-		Assert.Equal(default, FractionMap.Instance.GetRelation(Enemy, Player));
+		FractionMap.Instance.SetRelation(Player, Enemy, new CharacterRelation { fear = -1 }); // kept until Load
+		Assert.Equal(-1, FractionMap.Instance.GetRelation(Player, Enemy).fear);
+		FractionMap.Instance.Load();
+		Assert.Equal(default, FractionMap.Instance.GetRelation(Player, Enemy));
 	}
 
 	[Fact]

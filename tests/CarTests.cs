@@ -32,6 +32,9 @@ public class CarTests
 		Assert.Equal(car.position, player.transform.position);
 
 		car.GetComponent<Rigidbody>().velocity = Vector3.zero;
+		var body = new GameObject("Body").AddComponent<MeshCollider>().transform; // the car's own part by the driver side
+		body.SetParent(car, false);
+		body.localPosition = new Vector3(-1.2f, 0.3f, -1);
 		player.SitInCar(null);
 		EngineLoop.Step(1.1f);
 		Assert.Equal(car.position + new Vector3(-1.5f, 0, 0), player.transform.position);
@@ -137,6 +140,7 @@ public class CarTests
 		player.SitInCar(car, true);
 		EngineLoop.Step(0.1f);
 		Assert.Equal(next, marker.externalTarget);
+		Object.Destroy(marker); // it goes on without a marker
 		car.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 20);
 		Assert.Null(QuestResult(2));
 		Assert.True(QuestResult(1));

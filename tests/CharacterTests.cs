@@ -49,6 +49,8 @@ public class CharacterTests
 		Assert.Equal(90, npc.CurrentHealth, 3);
 		Assert.Same(npc, damaged);
 		Assert.NotNull(GameObject.Find("HitAudio"));
+		EngineLoop.Step(3.1f);
+		Assert.True(player.M_Animator.GetFloat("ResetAttack") <= 0); // the combo's reset time has run out
 		player.MeleeAttack(1, null, true); // gives back the hit's stamina, spends 17 %
 		Assert.Equal(1 - 0.17f, ControllerEnegryPlayer.CurrentEnergy, 3);
 	}
@@ -191,8 +193,8 @@ public class CharacterTests
 		Assert.True(player.GetIsStandable());
 	}
 
-	[Fact]
-	public void J10_airborne_character_climbs_a_wall_and_over_its_top()
+	// A player in the air before a 5 m wall, climbing it.
+	static GTAThirdPersonCharacter Climber()
 	{
 		var player = Level(2);
 		player.canClimbing = true;
@@ -201,11 +203,29 @@ public class CharacterTests
 		wall.localScale = new Vector3(4, 5, 1);
 		EngineLoop.SetAxis("Vertical", 1);
 		EngineLoop.Step(0.2f);
+		return player;
+	}
+
+	[Fact]
+	public void J10_airborne_character_climbs_a_wall_and_over_its_top()
+	{
+		var player = Climber();
 		Assert.True(player.IsClimbing);
 		Assert.True(player.M_Animator.GetBool("Climbing"));
 		EngineLoop.Step(2);
 		Assert.True(player.transform.position.y > 5);
 		Assert.True(player.transform.position.z > 1.8f);
+	}
+
+	[Fact]
+	public void Climber_jumping_while_moving_down_leaps_away_from_the_wall()
+	{
+		var player = Climber();
+		EngineLoop.SetAxis("Vertical", -1);
+		EngineLoop.SetButton("Jump", true);
+		EngineLoop.Step(0.02f);
+		Assert.False(player.IsClimbing);
+		Assert.True(player.M_Rigidbody.velocity.z < 0);
 	}
 
 	[Fact]

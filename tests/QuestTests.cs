@@ -65,27 +65,53 @@ public class QuestTests
 	public void J25_KillEnemiesJob_spawns_marked_enemies_on_the_player_and_completes_when_all_die()
 	{
 		Scene.New();
-		var player = Scene.Player(new Vector3(0, 0, -5));
 		var kill = Job(Vector3.zero, typeof(KillEnemiesJob)).GetComponent<KillEnemiesJob>();
 		var spawned = 0;
-		kill._OnSpawnAllEnemies = new UnityEvent();
+		SpawnPoints(kill, -3, 0, 3);
 		kill._OnSpawnAllEnemies.AddListener(() => spawned++);
-		foreach (var x in new[] { -3f, 3f })
-			Scene.Set(Scene.Build("Spawn", new Vector3(x, 0, 0), typeof(SpawnPointNPCAsset)).GetComponent<SpawnPointNPCAsset>(),
-				"_npcType", NpcTypes.NpcType.footPassangers).transform.SetParent(kill.transform);
+		EngineLoop.Step(1.1f);
+		Assert.True(QuestLives); // it waits for the player
+		var player = Scene.Player(new Vector3(0, 0, -5));
 		EngineLoop.Step(1.1f);
 		Assert.Equal(1, spawned);
-		Assert.Equal(new[] { -3f, 3f }, kill.Enems.Select(e => (float)Math.Round(e.position.x)));
+		Assert.Equal(new[] { -3f, 0, 3f }, kill.Enems.Select(e => (float)Math.Round(e.position.x)));
 		Assert.All(kill.Enems, e => Assert.Equal(Color.red, e.GetComponent<IndicateObjOnMap>().Color));
 		EngineLoop.Step(1);
 		Assert.All(kill.Enems, e => Assert.Equal(player.transform, e.GetComponent<AICharacter>().AttackTarget));
-		foreach (var enemy in kill.Enems.ToArray())
-		{
-			Assert.True(QuestLives);
-			enemy.GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
-			EngineLoop.Step(2.1f);
-		}
+		var enemies = kill.Enems.ToArray();
+		enemies[0].GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
+		while (kill.Enems.Count == 3 && Time.time < 10)
+			EngineLoop.Step(0.02f);
+		Assert.True(QuestLives);
+		enemies[1].GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
+		enemies[2].GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
+		EngineLoop.Step(1.05f); // one check removes both
 		Assert.False(QuestLives);
+	}
+
+	[Fact]
+	public void KillEnemiesJob_loop_spawn_replaces_each_dead_enemy()
+	{
+		Scene.New();
+		var player = Scene.Player(new Vector3(0, 0, -5));
+		var kill = Scene.Set(Job(Vector3.zero, typeof(KillEnemiesJob)).GetComponent<KillEnemiesJob>(), "_loopSpawn", true);
+		SpawnPoints(kill, -3, 3);
+		EngineLoop.Step(1.1f);
+		var first = kill.Enems[0];
+		first.GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
+		EngineLoop.Step(1.1f);
+		Assert.Equal(2, kill.Enems.Count);
+		Assert.DoesNotContain(first, kill.Enems);
+		Assert.True(QuestLives);
+		Assert.Equal(0, kill.CountEnemes); // no kill count while it loops
+	}
+
+	static void SpawnPoints(KillEnemiesJob kill, params float[] xs)
+	{
+		kill._OnSpawnAllEnemies = new UnityEvent();
+		foreach (var x in xs)
+			Scene.Set(Scene.Build("Spawn", new Vector3(x, 0, 0), typeof(SpawnPointNPCAsset)).GetComponent<SpawnPointNPCAsset>(),
+				"_npcType", NpcTypes.NpcType.footPassangers).transform.SetParent(kill.transform);
 	}
 
 	[Theory]
@@ -136,8 +162,10 @@ public class QuestTests
 	public void J28_ListnerInventar_gives_100_gold_and_completes_on_a_weapon_change()
 	{
 		Scene.New();
-		var player = Scene.Player(Vector3.zero);
 		Scene.Build("Quest", Vector3.zero, typeof(BaseQuest), typeof(ListnerInventar));
+		EngineLoop.Step(0.1f); // before the player
+		var player = Scene.Player(Vector3.zero);
+		player.GetComponent<Inventory>().AddWeapon(Weapon.WeaponID.knife); // held when it is found
 		EngineLoop.Step(0.1f);
 		Assert.Equal(100, AchievementsManager.CurrentGold);
 		Assert.True(QuestLives);

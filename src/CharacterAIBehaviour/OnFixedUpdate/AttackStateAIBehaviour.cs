@@ -387,7 +387,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 
 		private float TurnToFightingTarget(Transform target)
 		{
-			return _transform.InverseTransformPoint(target.position).y;
+			return _transform.InverseTransformPoint(target.position).x;
 		}
 
 		private void SetAimingTargetPos(Vector3 position)

@@ -290,7 +290,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             m_Animator = GetComponent<Animator>();
             m_Animator.updateMode = AnimatorUpdateMode.AnimatePhysics;
             m_Rigidbody = GetComponent<Rigidbody>();
-            m_Rigidbody.useGravity = false;
+            m_Rigidbody.useGravity = true;
             m_Capsule = GetComponent<CapsuleCollider>();
             m_Inventory = GetComponent<Inventory>();
 
@@ -381,7 +381,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 }
             }
 
-            if (_meleeAttackBreakeTime < Time.time)
+            if (_meleeAttackBreakeTime > 0 && _meleeAttackBreakeTime < Time.time)
             {
                 StopMeleeAttack();
             }
@@ -723,7 +723,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                         var b = false;
                         foreach (RaycastHit item in hits)
                         {
-                            if (item.transform.root != _sitInCarController)
+                            if (item.transform.root != _sitInCarController.CurrentCar.transform.root)
                             {
                                 if (item.transform.GetComponent<Rigidbody>() || item.transform.GetComponent<MeshCollider>())
                                 {
@@ -822,7 +822,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
         #region Unity methods
 
-        public float MeleeAttackDelay { get { return -_meleeAttackDelay; } set { _meleeAttackDelay = value; } }
+        public float MeleeAttackDelay { get { return _meleeAttackDelay; } set { _meleeAttackDelay = value; } }
 
         private const float _meleeAttackMaxDuration = 2f;
         private float _meleeAttackBreakeTime = -1;
@@ -1163,7 +1163,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                 {
                     m_Animator.SetBool("Kneeling", false);
                 }
-                staminaParam = 0.0f;
+                this.staminaParam = 0.0f;
             }
             else
             {
@@ -1189,7 +1189,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                     centerRay = new Ray(_myTransform.position + Vector3.up*centerRaycastHeight, _myTransform.forward);
                     if (Physics.Raycast(centerRay, out climbingHit, climbRadius))
                     {
-                        Rigidbody h = climbingHit.collider.GetComponent<Rigidbody>() ?? climbingHit.collider.GetComponentInParent<Rigidbody>();
+                        Rigidbody h = climbingHit.collider.GetComponent<Rigidbody>() ? climbingHit.collider.GetComponent<Rigidbody>() : climbingHit.collider.GetComponentInParent<Rigidbody>();
                         if (h == null)
                         {
                             mClimbing = true;
@@ -1401,7 +1401,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             prevRotationY = base.transform.rotation;
             if (jump && relativeMovement.y < 0)
             {
-                _myTransform.LookAt(Vector3.Reflect(_myTransform.forward, _myTransform.position));
+                _myTransform.LookAt(_myTransform.position + Vector3.Reflect(_myTransform.forward, climbingHit.normal));
                 m_Rigidbody.AddForce((base.transform.up + base.transform.forward) * 200, ForceMode.Impulse);
                 mClimbing = false;
             }
