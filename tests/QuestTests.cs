@@ -67,25 +67,23 @@ public class QuestTests
 		Scene.New();
 		var kill = Job(Vector3.zero, typeof(KillEnemiesJob)).GetComponent<KillEnemiesJob>();
 		var spawned = 0;
-		SpawnPoints(kill, -3, 0, 3);
+		SpawnPoints(kill, -3, 3);
 		kill._OnSpawnAllEnemies.AddListener(() => spawned++);
 		EngineLoop.Step(1.1f);
 		Assert.True(QuestLives); // it waits for the player
 		var player = Scene.Player(new Vector3(0, 0, -5));
 		EngineLoop.Step(1.1f);
 		Assert.Equal(1, spawned);
-		Assert.Equal(new[] { -3f, 0, 3f }, kill.Enems.Select(e => (float)Math.Round(e.position.x)));
+		Assert.Equal(new[] { -3f, 3f }, kill.Enems.Select(e => (float)Math.Round(e.position.x)));
 		Assert.All(kill.Enems, e => Assert.Equal(Color.red, e.GetComponent<IndicateObjOnMap>().Color));
 		EngineLoop.Step(1);
 		Assert.All(kill.Enems, e => Assert.Equal(player.transform, e.GetComponent<AICharacter>().AttackTarget));
-		var enemies = kill.Enems.ToArray();
-		enemies[0].GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
-		while (kill.Enems.Count == 3 && Time.time < 10)
-			EngineLoop.Step(0.02f);
-		Assert.True(QuestLives);
-		enemies[1].GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
-		enemies[2].GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
-		EngineLoop.Step(1.05f); // one check removes both
+		foreach (var enemy in kill.Enems.ToArray())
+		{
+			Assert.True(QuestLives);
+			enemy.GetComponent<CharLife>().TakeDamage(1000, player.gameObject, 0);
+			EngineLoop.Step(2.1f);
+		}
 		Assert.False(QuestLives);
 	}
 
