@@ -1189,7 +1189,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                     centerRay = new Ray(_myTransform.position + Vector3.up*centerRaycastHeight, _myTransform.forward);
                     if (Physics.Raycast(centerRay, out climbingHit, climbRadius))
                     {
-                        Rigidbody h = climbingHit.collider.GetComponent<Rigidbody>() ? climbingHit.collider.GetComponent<Rigidbody>() : climbingHit.collider.GetComponentInParent<Rigidbody>();
+                        Rigidbody h = climbingHit.collider.GetComponentInParent<Rigidbody>();
                         if (h == null)
                         {
                             mClimbing = true;
