@@ -27,7 +27,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J14_Neutral_NPCs_walk_from_way_point_to_way_point_and_stop_without_stamina()
+	public void Neutral_NPCs_walk_from_way_point_to_way_point_and_stop_without_stamina()
 	{
 		Scene.New();
 		var npc = Scene.Npc(new Vector3(5, 0, 5));
@@ -46,7 +46,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J15_Orders_stop_walk_and_follow_a_target_or_a_point()
+	public void Orders_stop_walk_and_follow_a_target_or_a_point()
 	{
 		Scene.New();
 		var npc = Scene.Npc(new Vector3(5, 0, 5));
@@ -71,7 +71,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J16_Enemy_NPC_fights_the_player_in_view_by_tactic_until_the_player_dies()
+	public void Enemy_NPC_fights_the_player_in_view_by_tactic_until_the_player_dies()
 	{
 		Scene.New();
 		var player = Scene.Player(new Vector3(2, 0, 2));
@@ -95,7 +95,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J16_NPC_takes_its_ranged_weapon_aims_and_shoots_the_player()
+	public void NPC_takes_its_ranged_weapon_aims_and_shoots_the_player()
 	{
 		Scene.New();
 		var player = Scene.Player(new Vector3(2, 0, 2));
@@ -126,7 +126,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J17_AIFakeAttackHelper_makes_its_NPC_fake_attack_the_target()
+	public void AIFakeAttackHelper_makes_its_NPC_fake_attack_the_target()
 	{
 		Scene.New();
 		var npc = Scene.Npc(new Vector3(2, 0, 10));
@@ -140,7 +140,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J18_NPC_hit_by_a_feared_player_escapes_until_escapeDistance()
+	public void NPC_hit_by_a_feared_player_escapes_until_escapeDistance()
 	{
 		Scene.New();
 		var player = Scene.Player(new Vector3(2, 0, 2));
@@ -210,7 +210,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J21_FractionMap_keeps_saved_relations_one_way()
+	public void FractionMap_keeps_saved_relations_one_way()
 	{
 		Relation(Enemy, Player, 1, -1);
 		Assert.Equal(new CharacterRelation { fear = 1, respect = -1 }, FractionMap.Instance.GetRelation(Enemy, Player));
@@ -222,7 +222,7 @@ public class AITests : IDisposable
 	}
 
 	[Fact]
-	public void J23_AICarTrigger_detects_colliders_of_its_layers_ahead()
+	public void AICarTrigger_detects_colliders_of_its_layers_ahead()
 	{
 		EngineLoop.Reset();
 		var trigger = Scene.Build("Car", Vector3.zero, typeof(AICarTrigger)).GetComponent<AICarTrigger>();

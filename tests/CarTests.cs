@@ -5,7 +5,7 @@ using State = CharSitInCarController.CharState;
 public class CarTests
 {
 	[Fact]
-	public void J05_SitInCar_walks_in_sits_drives_and_gets_out()
+	public void SitInCar_walks_in_sits_drives_and_gets_out()
 	{
 		Scene.New();
 		var player = Scene.Player(new Vector3(-5, 0, 0));
@@ -64,7 +64,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void J19_criminal_pulls_the_player_out_of_the_car_and_attacks()
+	public void Criminal_pulls_the_player_out_of_the_car_and_attacks()
 	{
 		Scene.New();
 		var player = Scene.Player(Vector3.zero);
@@ -83,7 +83,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void J20_NPC_walks_into_a_car_drives_by_roads_and_goes_neutral_out_of_it()
+	public void NPC_walks_into_a_car_drives_by_roads_and_goes_neutral_out_of_it()
 	{
 		Scene.New();
 		var car = Scene.Car(Vector3.zero);
@@ -105,7 +105,7 @@ public class CarTests
 	[Theory]
 	[InlineData(50, true)]
 	[InlineData(10, false)]
-	public void J29_race_is_won_by_the_first_car_at_the_finish(float playerSpeed, bool won)
+	public void Race_is_won_by_the_first_car_at_the_finish(float playerSpeed, bool won)
 	{
 		Scene.New();
 		var player = Scene.Player(Vector3.zero);
@@ -125,7 +125,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void J30_SitInCar_quest_marks_the_next_point_while_driving_and_completes_there()
+	public void SitInCar_quest_marks_the_next_point_while_driving_and_completes_there()
 	{
 		Scene.New();
 		var player = Scene.Player(Vector3.zero);
@@ -148,7 +148,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void J31_StopTheCarJob_spawns_a_driven_car_and_completes_when_it_stops_near_the_camera()
+	public void StopTheCarJob_spawns_a_driven_car_and_completes_when_it_stops_near_the_camera()
 	{
 		Scene.New(10); // a road
 		var job = Scene.Build("Quest", Vector3.zero, typeof(BaseQuest), typeof(StopTheCarJob)).GetComponent<StopTheCarJob>();

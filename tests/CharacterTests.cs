@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 
-// Issue 3, the character's jobs (J1-J4, J6-J13) through GTAThirdPersonCharacter; animation events by SendMessage.
+// The character's jobs through GTAThirdPersonCharacter; animation events by SendMessage.
 public class CharacterTests
 {
 	static GTAThirdPersonCharacter Level(float height = 0)
@@ -12,7 +12,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J01_Move_by_input_runs_turns_and_jumps()
+	public void Move_by_input_runs_turns_and_jumps()
 	{
 		var player = Level();
 		var animator = player.M_Animator;
@@ -36,7 +36,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J02_MeleeAttack_and_MakeUdar_hit_the_NPC_in_front()
+	public void MeleeAttack_and_MakeUdar_hit_the_NPC_in_front()
 	{
 		var player = Level();
 		var npc = Scene.Npc(Vector3.forward).GetComponent<CharLife>();
@@ -56,7 +56,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J03_damage_marks_the_character_and_death_ends_the_NPC_AI()
+	public void Damage_marks_the_character_and_death_ends_the_NPC_AI()
 	{
 		var player = Level();
 		var npc = Scene.ArmedNpc(new Vector3(0, 0, -5));
@@ -81,7 +81,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J04_pistol_shoots_the_aimed_NPC_and_reloads_from_the_inventory()
+	public void Pistol_shoots_the_aimed_NPC_and_reloads_from_the_inventory()
 	{
 		var player = Level();
 		var npc = Scene.Npc(new Vector3(0, 0, 5)).GetComponent<CharLife>();
@@ -107,7 +107,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J06_carries_ObjectInHand_then_lifts_holds_and_throws_a_PickableObject()
+	public void Carries_ObjectInHand_then_lifts_holds_and_throws_a_PickableObject()
 	{
 		var player = Level();
 		var hand = player.M_Animator.GetBoneTransform(HumanBodyBones.RightHand);
@@ -130,7 +130,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J07_ThrowShield_takes_it_in_arm_throws_it_and_TakeGun_hides_it()
+	public void ThrowShield_takes_it_in_arm_throws_it_and_TakeGun_hides_it()
 	{
 		var player = Level();
 		var shield = new GameObject("Shield").transform;
@@ -150,7 +150,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J08_SetStun_stuns_with_FX_until_it_ends_or_is_cleared_and_FlyState_is_flying()
+	public void SetStun_stuns_with_FX_until_it_ends_or_is_cleared_and_FlyState_is_flying()
 	{
 		var player = Level();
 		EngineLoop.Step(0.1f);
@@ -172,7 +172,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J09_knocked_down_character_stands_after_2s_and_knocks_an_NPC_it_hits()
+	public void Knocked_down_character_stands_after_2s_and_knocks_an_NPC_it_hits()
 	{
 		var player = Level();
 		var npc = Scene.Npc(new Vector3(0, 0, 3)).TPC;
@@ -207,7 +207,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J10_airborne_character_climbs_a_wall_and_over_its_top()
+	public void Airborne_character_climbs_a_wall_and_over_its_top()
 	{
 		var player = Climber();
 		Assert.True(player.IsClimbing);
@@ -229,7 +229,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J11_DrinkConsumables_plays_Drink_and_the_event_shows_its_effect()
+	public void DrinkConsumables_plays_Drink_and_the_event_shows_its_effect()
 	{
 		var player = Level();
 		Scene.Set(FightingFX.Instance, "_useHealthConsumablesParticles", new GameObject("Health").AddComponent<ParticleSystem>());
@@ -251,7 +251,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J12_kept_parameters_are_clamped_and_applied_to_the_player()
+	public void Kept_parameters_are_clamped_and_applied_to_the_player()
 	{
 		var player = PlayerWithParameters("Player_Agility", 5);
 		Assert.Equal(1.5f, player.m_MoveSpeedMultiplier, 3);
@@ -273,7 +273,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void J13_magic_ball_events_hit_the_attack_target()
+	public void Magic_ball_events_hit_the_attack_target()
 	{
 		var player = Level();
 		var npc = Scene.Npc(new Vector3(0, 0, 3));

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 3, the rules under melee and weapons: the combo bonus, weapon switching and kicking with a gun in hand.
+// The rules under melee and weapons: the combo bonus, weapon switching and kicking with a gun in hand.
 public class CombatTests
 {
 	[Theory]

@@ -20,7 +20,7 @@ public class QuestTests
 	static bool QuestLives => Object.FindObjectOfType<BaseQuest>();
 
 	[Fact]
-	public void J24_a_quest_completes_once_raising_authority_and_the_pills_trader()
+	public void A_quest_completes_once_raising_authority_and_the_pills_trader()
 	{
 		Scene.New();
 		var results = new List<bool>();
@@ -62,7 +62,7 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void J25_KillEnemiesJob_spawns_marked_enemies_on_the_player_and_completes_when_all_die()
+	public void KillEnemiesJob_spawns_marked_enemies_on_the_player_and_completes_when_all_die()
 	{
 		Scene.New();
 		var kill = Job(Vector3.zero, typeof(KillEnemiesJob)).GetComponent<KillEnemiesJob>();
@@ -115,7 +115,7 @@ public class QuestTests
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void J26_LiveAreaJob_completes_when_the_player_or_his_car_leaves(bool inCar)
+	public void LiveAreaJob_completes_when_the_player_or_his_car_leaves(bool inCar)
 	{
 		Scene.New();
 		var area = Job(Vector3.zero, typeof(BoxCollider), typeof(LiveAreaJob)).GetComponent<BoxCollider>();
@@ -138,7 +138,7 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void J27_a_thrown_molotov_hitting_MolotovDetect_completes_and_takes_the_molotovs()
+	public void A_thrown_molotov_hitting_MolotovDetect_completes_and_takes_the_molotovs()
 	{
 		Scene.New();
 		var player = Scene.Player(Vector3.zero);
@@ -157,7 +157,7 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void J28_ListnerInventar_gives_100_gold_and_completes_on_a_weapon_change()
+	public void ListnerInventar_gives_100_gold_and_completes_on_a_weapon_change()
 	{
 		Scene.New();
 		Scene.Build("Quest", Vector3.zero, typeof(BaseQuest), typeof(ListnerInventar));
@@ -173,7 +173,7 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void J32_BombPlaced_drops_the_bomb_and_CasinoKostil_hides_CasinoTrigger_while_it_lives()
+	public void BombPlaced_drops_the_bomb_and_CasinoKostil_hides_CasinoTrigger_while_it_lives()
 	{
 		Scene.New();
 		var casinoTrigger = new GameObject("CasinoTrigger");

@@ -14,7 +14,7 @@ public class RoadPathTests
 
 	// Points every 15 m moved to the right side and optimised, drawn as cubes, redrawn every 3 s.
 	[Fact]
-	public void J22_TestNavMesh_draws_the_road_path_on_the_right_side()
+	public void TestNavMesh_draws_the_road_path_on_the_right_side()
 	{
 		Road();
 		var drawer = Scene.Build("TestNavMesh", Vector3.zero, typeof(TestNavMesh)).GetComponent<TestNavMesh>();

@@ -16,7 +16,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void J33_PillsTradeTrigger_asks_and_BuyPill_needs_200_gold()
+	public void PillsTradeTrigger_asks_and_BuyPill_needs_200_gold()
 	{
 		Scene.New();
 		var pills = Pills();
@@ -49,7 +49,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void J33_UsePill_boosts_the_player_until_its_timer_runs_out()
+	public void UsePill_boosts_the_player_until_its_timer_runs_out()
 	{
 		Scene.New();
 		PlayerPrefs.SetInt("PillsNumbers", 1);
@@ -93,7 +93,7 @@ public class UITests
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
-	public void J34_GTADialogWindow_Show_pauses_the_game_until_a_button_closes_it(bool bonus)
+	public void GTADialogWindow_Show_pauses_the_game_until_a_button_closes_it(bool bonus)
 	{
 		Scene.New();
 		var clicked = 0;
@@ -115,7 +115,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void J35_TalkingWithNPC_is_typed_letter_by_letter_step_by_step_then_closed()
+	public void TalkingWithNPC_is_typed_letter_by_letter_step_by_step_then_closed()
 	{
 		Scene.New();
 		Scene.Set(Scene.Build("Npc", Vector3.zero, typeof(TalkingWithNPC)).GetComponent<TalkingWithNPC>(), "_steps", new[] { "Hi", "Bye" }.Select(m => new TalkingWithNPC.TalkingStep { message = m }).ToArray());
@@ -145,7 +145,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void J36_HUD_flashes_while_the_player_is_hurt_and_slides_the_combo_in_and_out()
+	public void HUD_flashes_while_the_player_is_hurt_and_slides_the_combo_in_and_out()
 	{
 		Scene.New();
 		var player = Scene.Player(Vector3.zero);
@@ -180,7 +180,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void J37_FightingFX_sounds_and_particles_go_afterwards()
+	public void FightingFX_sounds_and_particles_go_afterwards()
 	{
 		Scene.New();
 		var fx = FightingFX.Instance;
@@ -206,7 +206,7 @@ public class UITests
 	}
 
 	[Fact]
-	public void J38_FontanForce_pushes_up_ForcedSetLocalPosition_pins_and_TransformInViewport()
+	public void FontanForce_pushes_up_ForcedSetLocalPosition_pins_and_TransformInViewport()
 	{
 		Scene.New();
 		var fontan = Scene.Build("Fontan", new Vector3(2, 0.5f, 0), typeof(FontanForce)).transform;
