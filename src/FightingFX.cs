@@ -43,7 +43,7 @@ public class FightingFX : MonoBehaviour {
         audioSource.Play();
         Destroy(audioSource.gameObject, 3);
 
-        var particles = Instantiate(_hitParticles, position, Quaternion.identity) as ParticleSystem;
+        var particles = Instantiate(_hitParticles, position, Quaternion.identity);
         Destroy(particles.gameObject, particles.main.duration);
     }
 
@@ -58,12 +58,12 @@ public class FightingFX : MonoBehaviour {
         audioSource.Play();
         Destroy(audioSource.gameObject, 3);
 
-        var particles = Instantiate(_superParticles, position, Quaternion.identity) as ParticleSystem;
+        var particles = Instantiate(_superParticles, position, Quaternion.identity);
         Destroy(particles.gameObject, particles.main.duration);
     }
 
     public ParticleSystem CreateStunFX(Vector3 position, float lifeTime) {
-        var particles = Instantiate(_stunParticles, position, _stunParticles.gameObject.transform.rotation) as ParticleSystem;
+        var particles = Instantiate(_stunParticles, position, _stunParticles.gameObject.transform.rotation);
         Destroy(particles.gameObject, lifeTime);
         return particles;
     }
@@ -89,7 +89,7 @@ public class FightingFX : MonoBehaviour {
         Destroy(audioSource.gameObject, 3);
 
         if (particles != null) {
-            var _particles = Instantiate(particles, position, Quaternion.identity) as ParticleSystem;
+            var _particles = Instantiate(particles, position, Quaternion.identity);
             Destroy(_particles.gameObject, _particles.main.duration);
         }
     }

@@ -25,7 +25,7 @@ public class QuestRaceStartPoint : MonoBehaviour {
 					finish_point.GetComponent<IndicateObjOnMap> ().enabled = true;
 					finish_point.GetComponent<Collider> ().enabled = true;
 
-					Transform carEnem = Instantiate (enemieCarPref, transform.position, transform.rotation) as Transform;
+					Transform carEnem = Instantiate (enemieCarPref, transform.position, transform.rotation);
 					RCC_AICarController AIController = carEnem.gameObject.AddComponent<RCC_AICarController> ();
 					RCC_CarControllerV3 carController = carEnem.gameObject.GetComponent<RCC_CarControllerV3> ();
 					carController.canControl = true;

@@ -16,8 +16,7 @@ public class StopTheCarJob : MonoBehaviour {
 
 	void Start(){
 
-		curJob = Instantiate(car, _spawnPoint.position, _spawnPoint.rotation) 
-			as Transform;
+		curJob = Instantiate(car, _spawnPoint.position, _spawnPoint.rotation);
 
 		RCC_CarControllerV3 carController = curJob.gameObject.GetComponent<RCC_CarControllerV3> ();
 		carController.canControl = true;
@@ -58,7 +57,7 @@ public class StopTheCarJob : MonoBehaviour {
 		if (ccv3.HumanDriver != null)
 			return;
 
-		Transform htr = GameObject.Instantiate(NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers), Vector3.one*5000, new Quaternion()) as Transform;
+		Transform htr = GameObject.Instantiate(NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers), Vector3.one*5000, new Quaternion());
 		htr.GetComponent<GTAThirdPersonCharacter>().SitInCar(car, true);
 	}
 }

@@ -127,7 +127,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 			}
 			if (Weapon.WeaponID.noWeapon != weaponID)
 			{
-				if ((bool)_characterController.currentWeapon && _characterController.currentWeapon.weaponID != weaponID)
+				if (_characterController.currentWeapon && _characterController.currentWeapon.weaponID != weaponID)
 				{
 					_characterController.TakeWeapon(weaponID);
 				}
@@ -140,7 +140,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 
 		private Weapon.WeaponID CheckWeapon(Weapon.WeaponID weapon)
 		{
-			if ((bool)_inventar && _inventar.HasWeapon(weapon) && _inventar.BulletsCount(weapon) > 0)
+			if (_inventar && _inventar.HasWeapon(weapon) && _inventar.BulletsCount(weapon) > 0)
 			{
 				return weapon;
 			}
@@ -150,23 +150,23 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 		private void TakeBestMeeleeWeapon()
 		{
 			Weapon.WeaponID weaponID = Weapon.WeaponID.noWeapon;
-			if ((bool)_inventar && _inventar.HasWeapon(Weapon.WeaponID.knife))
+			if (_inventar && _inventar.HasWeapon(Weapon.WeaponID.knife))
 			{
 				weaponID = Weapon.WeaponID.knife;
 			}
-			if ((bool)_inventar && _inventar.HasWeapon(Weapon.WeaponID.baseBallRed))
+			if (_inventar && _inventar.HasWeapon(Weapon.WeaponID.baseBallRed))
 			{
 				weaponID = Weapon.WeaponID.baseBallRed;
 			}
-			if ((bool)_inventar && _inventar.HasWeapon(Weapon.WeaponID.baseBallWood))
+			if (_inventar && _inventar.HasWeapon(Weapon.WeaponID.baseBallWood))
 			{
 				weaponID = Weapon.WeaponID.baseBallWood;
 			}
-			if ((bool)_inventar && _inventar.HasWeapon(Weapon.WeaponID.baseBallMetalic))
+			if (_inventar && _inventar.HasWeapon(Weapon.WeaponID.baseBallMetalic))
 			{
 				weaponID = Weapon.WeaponID.baseBallMetalic;
 			}
-			if ((bool)_characterController.currentWeapon && _characterController.currentWeapon.weaponID != weaponID)
+			if (_characterController.currentWeapon && _characterController.currentWeapon.weaponID != weaponID)
 			{
 				_characterController.TakeWeapon(weaponID);
 			}
@@ -186,7 +186,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 						return;
 					}
 					RagdollHelper currentRagdollHelper = _characterAI.CurrentRagdollHelper;
-					if ((bool)_characterController && (bool)_characterAI.AttackTarget && (bool)currentRagdollHelper && !currentRagdollHelper.ragdolled && (bool)_characterController.currentWeapon && Weapon.WeaponID.noWeapon != _characterController.currentWeapon.weaponID && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallMetalic && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallRed && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallWood && _characterController.currentWeapon.weaponID != Weapon.WeaponID.knife && _characterController.currentWeapon.weaponID != Weapon.WeaponID.molotov && Vector3.Distance(_characterAI.AttackTarget.position, _characterAI.transform.position) < 0.9f)
+					if (_characterController && _characterAI.AttackTarget && currentRagdollHelper && !currentRagdollHelper.ragdolled && _characterController.currentWeapon && Weapon.WeaponID.noWeapon != _characterController.currentWeapon.weaponID && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallMetalic && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallRed && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallWood && _characterController.currentWeapon.weaponID != Weapon.WeaponID.knife && _characterController.currentWeapon.weaponID != Weapon.WeaponID.molotov && Vector3.Distance(_characterAI.AttackTarget.position, _characterAI.transform.position) < 0.9f)
 					{
 						Vector3 normalized = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
 						float num = Vector3.Dot(normalized, _characterAI.transform.forward);
@@ -213,13 +213,13 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 					}
 				}
 			}
-			if (_characterAI.AttackTarget == null || !_characterAI.AttackTarget.gameObject.activeInHierarchy || ((bool)_targetForAttackCharLife && _targetForAttackCharLife.CurrentHealth <= 0f))
+			if (_characterAI.AttackTarget == null || !_characterAI.AttackTarget.gameObject.activeInHierarchy || (_targetForAttackCharLife && _targetForAttackCharLife.CurrentHealth <= 0f))
 			{
 				if (_exitAttakeStateTimeStamp < 0f)
 				{
 					_exitAttakeStateTimeStamp = Time.time + 1f;
 					_targetForAttack = null;
-					if ((bool)_characterController.currentWeapon)
+					if (_characterController.currentWeapon)
 					{
 						_characterController.currentWeapon.StopAttack();
 					}
@@ -251,7 +251,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 					{
 						if (CanAttack)
 						{
-							if ((!_characterAI.AttackTarget.CompareTag("Player") || FightningController.Instance.IsActiveEnemy(_characterController)) && (bool)_characterController.currentWeapon && _characterController.currentWeapon is RangedWeapon)
+							if ((!_characterAI.AttackTarget.CompareTag("Player") || FightningController.Instance.IsActiveEnemy(_characterController)) && _characterController.currentWeapon && _characterController.currentWeapon is RangedWeapon)
 							{
 								_characterController.currentWeapon.StartAttack(_characterController.strangthParam);
 							}
@@ -268,7 +268,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 							{
 								_attackTimeAvalible = 1f;
 							}
-							if ((bool)_characterController.currentWeapon)
+							if (_characterController.currentWeapon)
 							{
 								_characterController.currentWeapon.StopAttack();
 							}
@@ -279,7 +279,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 					else
 					{
 						SetAimingTargetPos(_transform.position + _transform.forward * 3f);
-						if ((bool)_characterController.currentWeapon)
+						if (_characterController.currentWeapon)
 						{
 							_characterController.currentWeapon.StopAttack();
 						}
@@ -302,7 +302,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 				else
 				{
 					SetAimingTargetPos(_transform.position + _transform.forward * 3f);
-					if ((bool)_characterController.currentWeapon)
+					if (_characterController.currentWeapon)
 					{
 						_characterController.currentWeapon.StopAttack();
 					}
@@ -416,7 +416,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 		private Transform RecalcTargetForAttack(Transform target)
 		{
 			Animator component = target.GetComponent<Animator>();
-			if ((bool)component)
+			if (component)
 			{
 				return component.GetBoneTransform(HumanBodyBones.Spine);
 			}

@@ -38,7 +38,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 				_getoutTimer += Time.fixedDeltaTime;
 				return;
 			}
-			if (_characterController.GetIsStandable() && _characterAI.FollowTarget.GetComponent<Rigidbody>().velocity.magnitude < 5f && (bool)_characterAI.FollowTarget.GetComponentInChildren<CarSeatsSystem>() && (bool)_characterAI.FollowTarget.GetComponentInChildren<CarSeatsSystem>().HumanDriver)
+			if (_characterController.GetIsStandable() && _characterAI.FollowTarget.GetComponent<Rigidbody>().velocity.magnitude < 5f && _characterAI.FollowTarget.GetComponentInChildren<CarSeatsSystem>() && _characterAI.FollowTarget.GetComponentInChildren<CarSeatsSystem>().HumanDriver)
 			{
 				_characterAI.FollowTarget.GetComponentInChildren<CarSeatsSystem>().HumanDriver.GetComponent<GTAThirdPersonCharacter>().SitInCar(null, false);
 				_characterAI.Attack(_characterAI.FollowTarget.GetComponentInChildren<CarSeatsSystem>().HumanDriver);
