@@ -389,8 +389,6 @@ public class AICharacter : MonoBehaviour {
 			CarLife cLife = source.GetComponentInParent<CarLife>();
 			if (cLife) {
 				
-				GTAVehicleAdapter carControllerTest = cLife.transform.GetComponent <GTAVehicleAdapter> ();
-
 				if (cLife.transform.GetComponentInChildren<CarSeatsSystem>().HumanDriver == null) {
 					return;
 				}

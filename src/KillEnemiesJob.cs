@@ -48,8 +48,7 @@ public class KillEnemiesJob : MonoBehaviour {
 
 				return countAlive;
 			} else {
-				var spps = GetComponentsInChildren<SpawnPointNPCAsset> ().Length;
-				return spps;
+				return GetComponentsInChildren<SpawnPointNPCAsset> ().Length;
 			}
 		}
 	}

@@ -11,14 +11,12 @@ public class StaticDrivingByRoadsPathBuilder {
 
 	public static bool GetPointOnNavMeshEdge(Vector3 centrForSearch, float radius, out Vector3 position, out Vector3 normal, int areaMask = NavMesh.AllAreas) {
 
-		int area = areaMask;
-
 		position = Vector3.zero;
 		normal = Vector3.zero;
 
 		NavMeshHit hit = new NavMeshHit();
 
-		if (NavMesh.SamplePosition(centrForSearch, out hit, radius, area) && NavMesh.FindClosestEdge(hit.position, out hit, areaMask)) {
+		if (NavMesh.SamplePosition(centrForSearch, out hit, radius, areaMask) && NavMesh.FindClosestEdge(hit.position, out hit, areaMask)) {
 			position = hit.position;
 			normal = hit.normal;
 
@@ -44,14 +42,12 @@ public class StaticDrivingByRoadsPathBuilder {
 
 	public static Vector3 GetRandomTargetPosition(Vector3 center, Vector3 dirrection) {
 
-		Vector3 startPoint = center;
-
 		Vector3 anotherPoint;
 
 		if (dirrection == Vector3.zero) {
-			anotherPoint = startPoint + new Vector3 (Random.value - 0.5f, 0, Random.value - 0.5f).normalized * 1000;
+			anotherPoint = center + new Vector3 (Random.value - 0.5f, 0, Random.value - 0.5f).normalized * 1000;
 		} else {
-			anotherPoint = startPoint + dirrection.normalized * 1000;
+			anotherPoint = center + dirrection.normalized * 1000;
 		}
 
 
@@ -77,7 +73,7 @@ public class StaticDrivingByRoadsPathBuilder {
 		NavMesh.SamplePosition (target, out destination, 100, NavMesh.AllAreas);
 		NavMesh.SamplePosition (carTransform.position, out startPoint, 100, NavMesh.AllAreas);
 
-		var result = NavMesh.CalculatePath (startPoint.position, destination.position, NavMesh.AllAreas, path);
+		NavMesh.CalculatePath (startPoint.position, destination.position, NavMesh.AllAreas, path);
 
 		Transform raycast = new GameObject ().transform;
 		raycast.position = startPoint.position;

@@ -41,8 +41,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 		private bool SpeedUpdate()
 		{
 			bool result = false;
-			AICharacterState aICharacterState = _characterAI.CurrentState;
-			if (aICharacterState != AICharacterState.Attack)
+			if (_characterAI.CurrentState != AICharacterState.Attack)
 			{
 				return result;
 			}
@@ -178,8 +177,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 			if (_lastFixedDeltaTime >= 0.1f)
 			{
 				_lastFixedDeltaTime = 0f;
-				AICharacterState aICharacterState = _characterAI.CurrentState;
-				if (aICharacterState == AICharacterState.Attack)
+				if (_characterAI.CurrentState == AICharacterState.Attack)
 				{
 					if (_characterAI.AttackTarget == null)
 					{
