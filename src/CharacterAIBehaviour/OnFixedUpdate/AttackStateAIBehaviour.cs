@@ -10,7 +10,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 
 		private const float _attackTimeLimit = 1f;
 
-		private float _attackTimeAvalible = 1f;
+		private float _attackTimeAvalible = _attackTimeLimit;
 
 		private float _distanceToTarget;
 
@@ -264,7 +264,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 							_attackTimeAvalible += Time.fixedDeltaTime;
 							if (_attackTimeAvalible >= 0f)
 							{
-								_attackTimeAvalible = 1f;
+								_attackTimeAvalible = _attackTimeLimit;
 							}
 							if (_characterController.currentWeapon)
 							{
@@ -272,7 +272,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 							}
 						}
 						float num2 = Vector3.Distance(_transform.position, _targetForAttack.position);
-						SetAimingTargetPos(_targetForAttack.position + Vector3.right * Random.Range(-0.1f, 0.1f) * num2 + Vector3.forward * Random.Range(-0.1f, 0.1f) * num2);
+						SetAimingTargetPos(_targetForAttack.position + Vector3.right * Random.Range(-_aimAccurancy, _aimAccurancy) * num2 + Vector3.forward * Random.Range(-_aimAccurancy, _aimAccurancy) * num2);
 					}
 					else
 					{
@@ -364,7 +364,7 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 						_attackTimeAvalible += Time.fixedDeltaTime;
 						if (_attackTimeAvalible >= 0f)
 						{
-							_attackTimeAvalible = 1f;
+							_attackTimeAvalible = _attackTimeLimit;
 						}
 					}
 				}

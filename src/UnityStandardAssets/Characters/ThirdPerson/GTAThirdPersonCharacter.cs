@@ -844,7 +844,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
 
             melleAttackInProgress = true;
-            _meleeAttackBreakeTime = Time.time + 2 + _meleeAttackDelay;
+            _meleeAttackBreakeTime = Time.time + _meleeAttackMaxDuration + _meleeAttackDelay;
             if (_meleeAttackDelay <= 0.3f)
             {
                 if (target && Vector3.Distance(target.position, transform.position) > 2)
@@ -892,7 +892,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             melleAttackInProgress = true;
             _meleeMultiplier = multiplier;
             _meleeAttackTarget = target;
-            _meleeAttackBreakeTime = Time.time + 2;
+            _meleeAttackBreakeTime = Time.time + _meleeAttackMaxDuration;
 
             if (currentWeapon && currentWeapon is RangedWeapon)
             {
