@@ -150,7 +150,7 @@ public class AICharacter : MonoBehaviour {
 	}
 
 
-	private bool RangedWeapon {
+	private bool HasRangedWeapon {
 		get { 
 
 			if (!tpc) {
@@ -393,7 +393,7 @@ public class AICharacter : MonoBehaviour {
 					return;
 				}
 
-				if (RangedWeapon) {
+				if (HasRangedWeapon) {
 					Attack (cLife.transform.GetComponentInChildren<CarSeatsSystem>().HumanDriver);
 				}
 
@@ -527,7 +527,7 @@ public class AICharacter : MonoBehaviour {
 		    state != AICharacterState.GetOutFromCar && state != AICharacterState.FakeAttack) {
 			attackTarget = null;
 
-			if (RangedWeapon) {
+			if (HasRangedWeapon) {
 				if (tpc.currentWeapon) {
 					tpc.currentWeapon.StopAttack ();
 				}

@@ -45,24 +45,24 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 			{
 				return result;
 			}
-			RagdollHelper component = _characterAI.AttackTarget.GetComponent<RagdollHelper>();
-			if (!_characterController || !_characterAI.AttackTarget || !component || component.ragdolled || Weapon.WeaponID.noWeapon == _characterController.currentWeapon.weaponID || _characterController.currentWeapon.weaponID == Weapon.WeaponID.baseBallMetalic || _characterController.currentWeapon.weaponID == Weapon.WeaponID.baseBallRed || _characterController.currentWeapon.weaponID == Weapon.WeaponID.baseBallWood || _characterController.currentWeapon.weaponID == Weapon.WeaponID.knife || _characterController.currentWeapon.weaponID == Weapon.WeaponID.molotov)
+			RagdollHelper targetRagdoll = _characterAI.AttackTarget.GetComponent<RagdollHelper>();
+			if (!_characterController || !_characterAI.AttackTarget || !targetRagdoll || targetRagdoll.ragdolled || Weapon.WeaponID.noWeapon == _characterController.currentWeapon.weaponID || _characterController.currentWeapon.weaponID == Weapon.WeaponID.baseBallMetalic || _characterController.currentWeapon.weaponID == Weapon.WeaponID.baseBallRed || _characterController.currentWeapon.weaponID == Weapon.WeaponID.baseBallWood || _characterController.currentWeapon.weaponID == Weapon.WeaponID.knife || _characterController.currentWeapon.weaponID == Weapon.WeaponID.molotov)
 			{
 				return result;
 			}
-			float num = Vector3.Distance(_characterAI.AttackTarget.position, _characterAI.transform.position);
-			if (num <= 0.9f)
+			float distance = Vector3.Distance(_characterAI.AttackTarget.position, _characterAI.transform.position);
+			if (distance <= 0.9f)
 			{
-				Vector3 normalized = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
-				float num2 = Vector3.Dot(normalized, _characterAI.transform.forward);
-				_characterAI.CurrentSpeed = ((num2 < 0.3f) ? 1f : 0.3f);
+				Vector3 direction = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
+				float facing = Vector3.Dot(direction, _characterAI.transform.forward);
+				_characterAI.CurrentSpeed = ((facing < 0.3f) ? 1f : 0.3f);
 				result = true;
 			}
-			else if (num > 1f && num <= 10f)
+			else if (distance > 1f && distance <= 10f)
 			{
-				Vector3 normalized2 = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
-				float num3 = Vector3.Dot(normalized2, _characterAI.transform.forward);
-				_characterAI.CurrentSpeed = ((num3 < 0.5f) ? 1f : 0.3f);
+				Vector3 direction = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
+				float facing = Vector3.Dot(direction, _characterAI.transform.forward);
+				_characterAI.CurrentSpeed = ((facing < 0.5f) ? 1f : 0.3f);
 				result = true;
 			}
 			else
@@ -186,9 +186,9 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 					RagdollHelper currentRagdollHelper = _characterAI.CurrentRagdollHelper;
 					if (_characterController && _characterAI.AttackTarget && currentRagdollHelper && !currentRagdollHelper.ragdolled && _characterController.currentWeapon && Weapon.WeaponID.noWeapon != _characterController.currentWeapon.weaponID && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallMetalic && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallRed && _characterController.currentWeapon.weaponID != Weapon.WeaponID.baseBallWood && _characterController.currentWeapon.weaponID != Weapon.WeaponID.knife && _characterController.currentWeapon.weaponID != Weapon.WeaponID.molotov && Vector3.Distance(_characterAI.AttackTarget.position, _characterAI.transform.position) < 0.9f)
 					{
-						Vector3 normalized = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
-						float num = Vector3.Dot(normalized, _characterAI.transform.forward);
-						if (num > 0.8f && num < 1f)
+						Vector3 direction = (_characterAI.AttackTarget.position - _characterAI.transform.position).normalized;
+						float facing = Vector3.Dot(direction, _characterAI.transform.forward);
+						if (facing > 0.8f && facing < 1f)
 						{
 							_characterController.MeleeAttack(1f, null, false);
 						}
@@ -271,8 +271,8 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 								_characterController.currentWeapon.StopAttack();
 							}
 						}
-						float num2 = Vector3.Distance(_transform.position, _targetForAttack.position);
-						SetAimingTargetPos(_targetForAttack.position + Vector3.right * Random.Range(-_aimAccurancy, _aimAccurancy) * num2 + Vector3.forward * Random.Range(-_aimAccurancy, _aimAccurancy) * num2);
+						float distance = Vector3.Distance(_transform.position, _targetForAttack.position);
+						SetAimingTargetPos(_targetForAttack.position + Vector3.right * Random.Range(-_aimAccurancy, _aimAccurancy) * distance + Vector3.forward * Random.Range(-_aimAccurancy, _aimAccurancy) * distance);
 					}
 					else
 					{
@@ -286,12 +286,12 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 					if (!SpeedUpdate())
 					{
 						_characterAI.CurrentSpeed = 0.2f;
-						float num3 = rangeAttackDistance / 100f;
-						if (_distanceToTarget < num3 * 15f)
+						float rangePercent = rangeAttackDistance / 100f;
+						if (_distanceToTarget < rangePercent * 15f)
 						{
 							_characterAI.CurrentSpeed = 0.2f;
 						}
-						if (_distanceToTarget > num3 * 75f)
+						if (_distanceToTarget > rangePercent * 75f)
 						{
 							_characterAI.CurrentSpeed = 1f;
 						}
@@ -413,10 +413,10 @@ namespace CharacterAIBehaviour.OnFixedUpdate
 
 		private Transform RecalcTargetForAttack(Transform target)
 		{
-			Animator component = target.GetComponent<Animator>();
-			if (component)
+			Animator animator = target.GetComponent<Animator>();
+			if (animator)
 			{
-				return component.GetBoneTransform(HumanBodyBones.Spine);
+				return animator.GetBoneTransform(HumanBodyBones.Spine);
 			}
 			return target;
 		}
