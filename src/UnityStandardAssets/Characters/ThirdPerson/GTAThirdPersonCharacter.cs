@@ -226,20 +226,20 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
             if (GetComponent<CapsuleCollider>() == null)
             {
-                var c = gameObject.AddComponent<CapsuleCollider>();
-                c.center = new Vector3(0,0.9f,0) / transform.localScale.y;
-                c.radius = 0.3f / _myTransform.localScale.y;
-                c.height = 1.8f / _myTransform.localScale.y;
-                c.direction = 1;
+                var capsule = gameObject.AddComponent<CapsuleCollider>();
+                capsule.center = new Vector3(0,0.9f,0) / transform.localScale.y;
+                capsule.radius = 0.3f / _myTransform.localScale.y;
+                capsule.height = 1.8f / _myTransform.localScale.y;
+                capsule.direction = 1;
             }
 
             if (GetComponent<Rigidbody>() == null)
             {
-                var component = gameObject.AddComponent<Rigidbody>();
-                component.mass = 80;
-                component.drag = 0.0f;
-                component.angularDrag = 0.05f;
-                component.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
+                var body = gameObject.AddComponent<Rigidbody>();
+                body.mass = 80;
+                body.drag = 0.0f;
+                body.angularDrag = 0.05f;
+                body.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
             }
             else
             {
@@ -710,9 +710,9 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
                     if (_sitInCarController.CurState == CharSitInCarController.CharState.sitting)
                     {
-                        Ray r = new Ray(_sitInCarController.CurrentCar.DriverDoor.transform.position - _sitInCarController.CurrentCar.DriverDoor.transform.forward,
+                        Ray doorRay = new Ray(_sitInCarController.CurrentCar.DriverDoor.transform.position - _sitInCarController.CurrentCar.DriverDoor.transform.forward,
                             -_sitInCarController.CurrentCar.DriverDoor.transform.right);
-                        Debug.DrawRay(r.origin, r.direction, Color.red);
+                        Debug.DrawRay(doorRay.origin, doorRay.direction, Color.red);
                         RaycastHit[] hits = Physics.RaycastAll(
                             _sitInCarController.CurrentCar.DriverDoor.transform.position -
                             _sitInCarController.CurrentCar.DriverDoor.transform.forward +
@@ -720,19 +720,19 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                             -_sitInCarController.CurrentCar.DriverDoor.transform.right, 2
                             );
 
-                        var b = false;
+                        var driverSideBlocked = false;
                         foreach (RaycastHit item in hits)
                         {
                             if (item.transform.root != _sitInCarController.CurrentCar.transform.root)
                             {
                                 if (item.transform.GetComponent<Rigidbody>() || item.transform.GetComponent<MeshCollider>())
                                 {
-                                    b = true;
+                                    driverSideBlocked = true;
                                 }
                             }
                         }
 
-                        if (b)
+                        if (driverSideBlocked)
                         {
                             _sitInCarController.Exit(_sitInCarController.CurrentCar.DriverPassangerDoor);
                             m_Animator.SetTrigger(_exitCarTriggerPassanger);
@@ -1189,8 +1189,8 @@ namespace UnityStandardAssets.Characters.ThirdPerson
                     centerRay = new Ray(_myTransform.position + Vector3.up*centerRaycastHeight, _myTransform.forward);
                     if (Physics.Raycast(centerRay, out climbingHit, climbRadius))
                     {
-                        Rigidbody h = climbingHit.collider.GetComponentInParent<Rigidbody>();
-                        if (h == null)
+                        Rigidbody wallBody = climbingHit.collider.GetComponentInParent<Rigidbody>();
+                        if (wallBody == null)
                         {
                             mClimbing = true;
                             m_Rigidbody.useGravity = false;
@@ -1449,32 +1449,32 @@ namespace UnityStandardAssets.Characters.ThirdPerson
             if (m_ragdolThis.ragdolled)
                 return;
 
-            RaycastHit s;
-            s = new RaycastHit();
-            float way = 1.2f;
-            float d = 0.35f;
+            RaycastHit groundHit;
+            groundHit = new RaycastHit();
+            float rayLength = 1.2f;
+            float groundedDistance = 0.35f;
             if (velocity.y < -10f)
             {
-                way *= 3;
-                d *= 5;
+                rayLength *= 3;
+                groundedDistance *= 5;
             }
             else if (velocity.y > 0)
             {
-                way = 1.0f;
+                rayLength = 1.0f;
             }
             if (groundMask == -1) groundMask = LayerMask.GetMask("Default", "Vehicles");
-            if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out s, way, groundMask))
+            if (Physics.Raycast(transform.position + Vector3.up, Vector3.down, out groundHit, rayLength, groundMask))
             {
-                distToGround = s.distance - 1;
+                distToGround = groundHit.distance - 1;
             }
             else
             {
-                distToGround = d;
+                distToGround = groundedDistance;
             }
-            if (distToGround < d)
+            if (distToGround < groundedDistance)
             {
                 // we dont want it to be super accurate as that would cause it to hop when going down staris or slopes
-                m_GroundNormal = s.normal;
+                m_GroundNormal = groundHit.normal;
                 m_IsGrounded = true;
                 m_Animator.applyRootMotion = true;
             }
@@ -1487,7 +1487,7 @@ namespace UnityStandardAssets.Characters.ThirdPerson
 
             if (m_IsGrounded && distToGround != 0)
             {
-                _myTransform.position = Vector3.MoveTowards(_myTransform.position, s.point, Time.fixedDeltaTime * 3 * Mathf.Clamp(velocity.magnitude, 1, 1000));
+                _myTransform.position = Vector3.MoveTowards(_myTransform.position, groundHit.point, Time.fixedDeltaTime * 3 * Mathf.Clamp(velocity.magnitude, 1, 1000));
             }
         }
 
@@ -1741,9 +1741,9 @@ namespace UnityStandardAssets.Characters.ThirdPerson
         {
             Vector3 allVelocity = Vector3.zero;
             Rigidbody[] allRigidbodys = GetComponentsInChildren<Rigidbody>();
-            foreach (Rigidbody _rigidbody in allRigidbodys)
+            foreach (Rigidbody body in allRigidbodys)
             {
-                allVelocity += _rigidbody.velocity;
+                allVelocity += body.velocity;
             }
             return allVelocity;
         }
