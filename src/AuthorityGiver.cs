@@ -7,9 +7,9 @@ public class AuthorityGiver : MonoBehaviour
         GTAQuestSystem.OnQuestCompleted += GTAQuestSystem_OnQuestCompleted;
     }
 
-    private void GTAQuestSystem_OnQuestCompleted(bool obj)
+    private void GTAQuestSystem_OnQuestCompleted(bool success)
     {
-        if (obj)
+        if (success)
         {
             AuthorityController.Instance.AuthorityUp(1);
         }

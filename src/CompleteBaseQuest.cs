@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class CompleteBaseQuest : MonoBehaviour 
 {
-	public void Complete(bool _success )
+	public void Complete(bool success )
 	{
 		BaseQuest quest = GameObject.FindObjectOfType<BaseQuest>();
 		if( quest != null )
 		{
-			quest.Completed( _success );
+			quest.Completed( success );
 		}
 	}
 }

@@ -14,10 +14,10 @@ public class KillEnemiesJob : MonoBehaviour {
 	private List<Transform> _enems = new List<Transform>();
 	[SerializeField]  List<EnemyItem> enemies;
 	private Transform _player;
-	private BaseQuest _bq;
+	private BaseQuest _baseQuest;
 	private bool _init;
-	private float _tStamp;
-	private float _intrv = 1;
+	private float _timeStamp;
+	private float _interval = 1;
 	private bool _waitMainCharacters = true;
 
 	[SerializeField]
@@ -35,8 +35,8 @@ public class KillEnemiesJob : MonoBehaviour {
 				foreach (var enem in _enems.ToArray())
 				{
 					if (enem != null && enem.GetComponent<CharLife> ()) {
-						var char_life = enem.GetComponent<CharLife> ();
-						if (char_life.currentHealth > 0) {
+						var charLife = enem.GetComponent<CharLife> ();
+						if (charLife.currentHealth > 0) {
 							if (ifKillAllFinish && !_loopSpawn) {
 								countAlive++;
 							} else {
@@ -55,7 +55,7 @@ public class KillEnemiesJob : MonoBehaviour {
 
 	void Start(){
 
-		_bq = GetComponentInParent<BaseQuest>();
+		_baseQuest = GetComponentInParent<BaseQuest>();
 
 		if (_player == null && GameObject.FindGameObjectWithTag ("Player") != null) {
 			_player = GameObject.FindGameObjectWithTag ("Player").transform;
@@ -66,10 +66,10 @@ public class KillEnemiesJob : MonoBehaviour {
 
 	void Update(){
 
-		if(Time.time < _tStamp + _intrv)
+		if(Time.time < _timeStamp + _interval)
 			return;
 
-		_tStamp = Time.time;
+		_timeStamp = Time.time;
 
 		if (_player == null && GameObject.FindGameObjectWithTag ("Player") != null) {
 			_player = GameObject.FindGameObjectWithTag ("Player").transform;
@@ -132,7 +132,7 @@ public class KillEnemiesJob : MonoBehaviour {
 		}
 
 		if (!_waitMainCharacters && _enems.Count <= 0) {
-			_bq.Completed (true);
+			_baseQuest.Completed (true);
 		}
 
 	}
@@ -158,8 +158,8 @@ public class KillEnemiesJob : MonoBehaviour {
 			Transform enem = item.SpawnNpc ();
 
 			if (!enem.GetComponent<IndicateObjOnMap> ()) {
-				IndicateObjOnMap ind = enem.gameObject.AddComponent<IndicateObjOnMap> ();
-				ind.Color = Color.red;
+				IndicateObjOnMap indicator = enem.gameObject.AddComponent<IndicateObjOnMap> ();
+				indicator.Color = Color.red;
 			}
 				
 			_enems.Add (enem);
@@ -170,15 +170,15 @@ public class KillEnemiesJob : MonoBehaviour {
 
 	void SpawnBots(bool check){
 
-		List<SpawnPointNPCAsset> sppns = new List<SpawnPointNPCAsset> ();
+		List<SpawnPointNPCAsset> spawnPoints = new List<SpawnPointNPCAsset> ();
 
 		foreach(var item in GetComponentsInChildren<SpawnPointNPCAsset>()){
-			sppns.Add (item);
+			spawnPoints.Add (item);
 		}
 
-		int rand = Random.Range (0, sppns.Count);
+		int rand = Random.Range (0, spawnPoints.Count);
 
-		_enems.Add (sppns [rand].SpawnNpc ());
+		_enems.Add (spawnPoints [rand].SpawnNpc ());
 
 	}
 

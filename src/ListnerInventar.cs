@@ -5,15 +5,15 @@ public class ListnerInventar : MonoBehaviour {
 
 	private Inventory _characterInventory;
 
-	private bool ak;
+	private bool hasAutomatic;
 
-	private bool pist;
+	private bool hasPistol;
 
-	private bool knife;
+	private bool hasKnife;
 
-	private bool rpg;
+	private bool hasRocketgun;
 
-	private bool shotg;
+	private bool hasShotgun;
 
 	private void Start() {
 
@@ -23,15 +23,15 @@ public class ListnerInventar : MonoBehaviour {
 			return;
 		}
 
-		ak = _characterInventory.HasWeapon (Weapon.WeaponID.automatic);
+		hasAutomatic = _characterInventory.HasWeapon (Weapon.WeaponID.automatic);
 
-		pist = _characterInventory.HasWeapon (Weapon.WeaponID.pistol);
+		hasPistol = _characterInventory.HasWeapon (Weapon.WeaponID.pistol);
 
-		knife = _characterInventory.HasWeapon (Weapon.WeaponID.knife);
+		hasKnife = _characterInventory.HasWeapon (Weapon.WeaponID.knife);
 
-		rpg = _characterInventory.HasWeapon (Weapon.WeaponID.rocketgun);
+		hasRocketgun = _characterInventory.HasWeapon (Weapon.WeaponID.rocketgun);
 
-		shotg = _characterInventory.HasWeapon (Weapon.WeaponID.shotgun);
+		hasShotgun = _characterInventory.HasWeapon (Weapon.WeaponID.shotgun);
 
 		AchievementsManager.AddGold (100);
 	}
@@ -45,11 +45,11 @@ public class ListnerInventar : MonoBehaviour {
 
 
 
-		if (ak != _characterInventory.HasWeapon (Weapon.WeaponID.automatic) ||
-		    pist != _characterInventory.HasWeapon (Weapon.WeaponID.pistol) ||
-		    knife != _characterInventory.HasWeapon (Weapon.WeaponID.knife) ||
-		    rpg != _characterInventory.HasWeapon (Weapon.WeaponID.rocketgun) ||
-		    shotg != _characterInventory.HasWeapon (Weapon.WeaponID.shotgun)) {
+		if (hasAutomatic != _characterInventory.HasWeapon (Weapon.WeaponID.automatic) ||
+		    hasPistol != _characterInventory.HasWeapon (Weapon.WeaponID.pistol) ||
+		    hasKnife != _characterInventory.HasWeapon (Weapon.WeaponID.knife) ||
+		    hasRocketgun != _characterInventory.HasWeapon (Weapon.WeaponID.rocketgun) ||
+		    hasShotgun != _characterInventory.HasWeapon (Weapon.WeaponID.shotgun)) {
 
 			FindObjectOfType<BaseQuest> ().Completed (true);
 

@@ -10,15 +10,15 @@ public class LiveAreaJob : MonoBehaviour {
 		}
 	}
 
-	void OnTriggerExit(Collider c){
+	void OnTriggerExit(Collider other){
 
-		if (c.transform.root.GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonUserControl> () && c.transform.root.GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonUserControl> ().enabled) {
+		if (other.transform.root.GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonUserControl> () && other.transform.root.GetComponent<UnityStandardAssets.Characters.ThirdPerson.GTAThirdPersonUserControl> ().enabled) {
 			GetComponentInParent<BaseQuest>().Completed(true);
 		}
 
 		if (Camera.main.transform.root.GetComponent<RCC_Camera> () && Camera.main.transform.root.GetComponent<RCC_Camera> ().enabled) {
 			if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar != null) 
-				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID() == c.transform.root.GetInstanceID ())
+				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID() == other.transform.root.GetInstanceID ())
 					GetComponentInParent<BaseQuest>().Completed(true);
 		}
 

@@ -7,9 +7,9 @@ public class PillsActivator : MonoBehaviour
         GTAQuestSystem.OnQuestCompleted += GTAQuestSystem_OnQuestCompleted;
     }
 
-    private void GTAQuestSystem_OnQuestCompleted(bool obj)
+    private void GTAQuestSystem_OnQuestCompleted(bool success)
     {
-        if (obj)
+        if (success)
         {
             PlayerPrefs.SetInt("PillsTraiderEnabled", 1);
             PillsController.Instance.CheckPillsTraider();

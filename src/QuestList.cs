@@ -32,20 +32,20 @@ public class QuestList : MonoBehaviour
 
     public static BaseQuest GetRandomQuest(string prefix = PrefStringSub1)
     {
-        QuestList ql = null;
-        if (_allQuestListes.TryGetValue(prefix, out ql))
+        QuestList questList = null;
+        if (_allQuestListes.TryGetValue(prefix, out questList))
         {
-			return ql.Questes[UnityEngine.Random.Range(0, ql.Questes.Length)];
+			return questList.Questes[UnityEngine.Random.Range(0, questList.Questes.Length)];
 		}
         return null;
     }
 
 	public static QuestList GetQuestList(string prefix = PrefStringSub1)
 	{
-		QuestList ql = null;
-		if (_allQuestListes.TryGetValue(prefix, out ql))
+		QuestList questList = null;
+		if (_allQuestListes.TryGetValue(prefix, out questList))
 		{
-			return ql;
+			return questList;
 		}
 		return null;
 	}

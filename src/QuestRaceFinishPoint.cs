@@ -8,11 +8,11 @@ public class QuestRaceFinishPoint : MonoBehaviour {
 
 
 
-	void OnTriggerEnter(Collider c){
+	void OnTriggerEnter(Collider other){
 
 		if (Camera.main.transform.root.GetComponent<RCC_Camera> () && Camera.main.transform.root.GetComponent<RCC_Camera> ().enabled) {
 			if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar != null) 
-				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID () == c.transform.root.GetInstanceID ()) {
+				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID () == other.transform.root.GetInstanceID ()) {
 
 					if (QuestRaceStartPoint.carEnemInst) {
 						Destroy (QuestRaceStartPoint.carEnemInst.gameObject);
@@ -24,7 +24,7 @@ public class QuestRaceFinishPoint : MonoBehaviour {
 		}
 
 		if (QuestRaceStartPoint.carEnemInst) {
-			if (c.transform.root.GetInstanceID () == QuestRaceStartPoint.carEnemInst.GetInstanceID ()) {
+			if (other.transform.root.GetInstanceID () == QuestRaceStartPoint.carEnemInst.GetInstanceID ()) {
 
 				if (QuestRaceStartPoint.carEnemInst) {
 					Destroy (QuestRaceStartPoint.carEnemInst.gameObject);

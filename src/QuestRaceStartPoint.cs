@@ -13,11 +13,11 @@ public class QuestRaceStartPoint : MonoBehaviour {
 		isStarted = false;
 	}
 
-	void OnTriggerEnter(Collider c){
+	void OnTriggerEnter(Collider other){
 		
 		if (!isStarted && Camera.main.transform.root.GetComponent<RCC_Camera> () && Camera.main.transform.root.GetComponent<RCC_Camera> ().enabled) {
 			if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar != null) 
-				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID () == c.transform.root.GetInstanceID ()) {
+				if (Camera.main.transform.root.GetComponent<RCC_Camera> ().playerCar.GetInstanceID () == other.transform.root.GetInstanceID ()) {
 
 					isStarted = true;
 
@@ -26,16 +26,16 @@ public class QuestRaceStartPoint : MonoBehaviour {
 					finish_point.GetComponent<Collider> ().enabled = true;
 
 					Transform carEnem = Instantiate (enemieCarPref, transform.position, transform.rotation);
-					RCC_AICarController AIController = carEnem.gameObject.AddComponent<RCC_AICarController> ();
+					RCC_AICarController aiController = carEnem.gameObject.AddComponent<RCC_AICarController> ();
 					RCC_CarControllerV3 carController = carEnem.gameObject.GetComponent<RCC_CarControllerV3> ();
 					carController.canControl = true;
-					AIController.limitSpeed = true;
-					AIController.maximumSpeed = 100;
-					AIController.nextWaypointPassRadius = 3;
-					AIController.sideRayLength = 3;
-					AIController.tightRayLength = 5;
-					AIController.wideRayLength = 5;
-					AIController.SetTarget (finish_point);
+					aiController.limitSpeed = true;
+					aiController.maximumSpeed = 100;
+					aiController.nextWaypointPassRadius = 3;
+					aiController.sideRayLength = 3;
+					aiController.tightRayLength = 5;
+					aiController.wideRayLength = 5;
+					aiController.SetTarget (finish_point);
 
 					if (!carController.engineRunning) {
 						StartCoroutine (carController.StartEngine ());

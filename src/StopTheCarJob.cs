@@ -5,7 +5,7 @@ public class StopTheCarJob : MonoBehaviour {
 
 	public Transform car;
 
-	Transform curJob;
+	Transform spawnedCar;
 
 	[SerializeField]
 	private Transform _spawnPoint;
@@ -16,48 +16,48 @@ public class StopTheCarJob : MonoBehaviour {
 
 	void Start(){
 
-		curJob = Instantiate(car, _spawnPoint.position, _spawnPoint.rotation);
+		spawnedCar = Instantiate(car, _spawnPoint.position, _spawnPoint.rotation);
 
-		RCC_CarControllerV3 carController = curJob.gameObject.GetComponent<RCC_CarControllerV3> ();
+		RCC_CarControllerV3 carController = spawnedCar.gameObject.GetComponent<RCC_CarControllerV3> ();
 		carController.canControl = true;
-		curJob.GetComponent<Rigidbody> ().velocity = curJob.forward * 10;
+		spawnedCar.GetComponent<Rigidbody> ().velocity = spawnedCar.forward * 10;
 
-		AddRandomHumanDriverInCar (curJob);
+		AddRandomHumanDriverInCar (spawnedCar);
 
-		curJob.GetComponent<Rigidbody> ().velocity = curJob.forward * 10;
+		spawnedCar.GetComponent<Rigidbody> ().velocity = spawnedCar.forward * 10;
 	    
 
-		curJob.gameObject.AddComponent<IndicateObjOnMap> ();
+		spawnedCar.gameObject.AddComponent<IndicateObjOnMap> ();
 
-		rbCar = curJob.GetComponent<Rigidbody> ();
+		rbCar = spawnedCar.GetComponent<Rigidbody> ();
 
 
 	}
 
 	void OnDestroy(){
-		if (curJob) {
-			Destroy ( curJob.gameObject.GetComponent<IndicateObjOnMap> ());
+		if (spawnedCar) {
+			Destroy ( spawnedCar.gameObject.GetComponent<IndicateObjOnMap> ());
 		}
 	}
 
 	void Update(){
-		if (rbCar.velocity.magnitude < 0.5f && Vector3.Distance (curJob.position, Camera.main.transform.position) < 30) {
+		if (rbCar.velocity.magnitude < 0.5f && Vector3.Distance (spawnedCar.position, Camera.main.transform.position) < 30) {
 			GetComponent<BaseQuest>().Completed (true);
-			Destroy (curJob.gameObject, 3);
+			Destroy (spawnedCar.gameObject, 3);
 		}
 	}
 
     void AddRandomHumanDriverInCar(Transform car)
 	{
-		CarSeatsSystem ccv3 = car.GetComponentInChildren<CarSeatsSystem>();
-		if (ccv3.DriverDoor)
-			ccv3.DriverDoor.IsOpened = false;
-		if (ccv3.DriverPassangerDoor)
-			ccv3.DriverPassangerDoor.IsOpened = false;
-		if (ccv3.HumanDriver != null)
+		CarSeatsSystem seats = car.GetComponentInChildren<CarSeatsSystem>();
+		if (seats.DriverDoor)
+			seats.DriverDoor.IsOpened = false;
+		if (seats.DriverPassangerDoor)
+			seats.DriverPassangerDoor.IsOpened = false;
+		if (seats.HumanDriver != null)
 			return;
 
-		Transform htr = GameObject.Instantiate(NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers), Vector3.one*5000, new Quaternion());
-		htr.GetComponent<GTAThirdPersonCharacter>().SitInCar(car, true);
+		Transform driver = GameObject.Instantiate(NpcAsset.Instance.GetRandomNpc(NpcTypes.NpcType.footPassangers), Vector3.one*5000, new Quaternion());
+		driver.GetComponent<GTAThirdPersonCharacter>().SitInCar(car, true);
 	}
 }

@@ -157,7 +157,7 @@ public class CarTests
 		spawn.position = new Vector3(2, 0, 0);
 		Scene.Set(job, "_spawnPoint", spawn);
 		Assert.Null(QuestResult(0.5f)); // it drives off, near the camera
-		var car = (Transform)Scene.Get(job, "curJob");
+		var car = (Transform)Scene.Get(job, "spawnedCar");
 		var driver = car.GetComponentInChildren<CarSeatsSystem>().HumanDriver;
 		Assert.StartsWith("Pedestrian", driver.name);
 		Assert.Equal(AICharacterState.DrivingCar, driver.GetComponent<AICharacter>().CurrentState);
