@@ -38,8 +38,8 @@ public class AICarTrigger : MonoBehaviour
 
 	private bool Check()
 	{
-		Collider[] array = Physics.OverlapSphere(base.transform.position + base.transform.forward * 5f, radius, mask.value);
-		if (array.Length > 0)
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position + base.transform.forward * 5f, radius, mask.value);
+		if (colliders.Length > 0)
 		{
 			return true;
 		}

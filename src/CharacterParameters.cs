@@ -6,13 +6,13 @@ public class CharacterParameters : MonoBehaviour {
 	private static float maxSpeedWithAgility = 20f;
 	public static float CurrentMaxSpeed {
 		get {
-			float maxSpeedMultiplier = 0;
+			float maxSpeed = 0;
 			if (Agility >= 5) {
-				maxSpeedMultiplier = maxSpeedWithAgility;
+				maxSpeed = maxSpeedWithAgility;
 			} else {
-				maxSpeedMultiplier = maxSpeedWithoutAgility;
+				maxSpeed = maxSpeedWithoutAgility;
 			}
-			return maxSpeedMultiplier;
+			return maxSpeed;
 		}
 	}
 

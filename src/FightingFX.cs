@@ -89,8 +89,8 @@ public class FightingFX : MonoBehaviour {
         Destroy(audioSource.gameObject, 3);
 
         if (particles != null) {
-            var _particles = Instantiate(particles, position, Quaternion.identity);
-            Destroy(_particles.gameObject, _particles.main.duration);
+            var spawnedParticles = Instantiate(particles, position, Quaternion.identity);
+            Destroy(spawnedParticles.gameObject, spawnedParticles.main.duration);
         }
     }
 }

@@ -30,7 +30,7 @@ public class FlyShadow : MonoBehaviour {
         NPCEventMaster.Instance.OnNPCDamaged += OnNpcDamaged;
     }
 
-    private void OnNpcDamaged(CharLife charLife, GameObject gameObject, float arg3) {
+    private void OnNpcDamaged(CharLife charLife, GameObject source, float damage) {
         if (charLife.GetComponent<GTAThirdPersonUserControl>()) {
             StartCoroutine(StartEffectCoroutine());
         }

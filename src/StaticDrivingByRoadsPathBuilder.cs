@@ -21,8 +21,8 @@ public class StaticDrivingByRoadsPathBuilder {
 			normal = hit.normal;
 
 			if (areasBlockedForSpawn.Count > 0) {
-				foreach (Transform area_ in areasBlockedForSpawn) {
-					Vector3 relativPos = area_.InverseTransformPoint (position);
+				foreach (Transform blockedArea in areasBlockedForSpawn) {
+					Vector3 relativPos = blockedArea.InverseTransformPoint (position);
 					if (Mathf.Abs (relativPos.x) < 0.5f && Mathf.Abs (relativPos.y) < 0.5f && Mathf.Abs (relativPos.z) < 0.5f) {
 						return false;
 					}
